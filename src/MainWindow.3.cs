@@ -1,0 +1,681 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using System.Timers;
+
+namespace PSTRepairWizard
+{
+    public partial class MainWindow : Form
+    {
+        #region Menu Item Multiple MBOX events
+        /// <summary>
+        /// Exports each selected source in srcMboxFiles in list order with export kind 2, then
+        /// reports the result once and opens the output root. A source that throws is skipped by
+        /// the inner catch and the loop goes on with the next one. An error in the reporting part
+        /// is swallowed by the outer catch, so no message is shown.
+        /// </summary>
+        private void OnClickExportFolderStructure_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        // Indexing runs before the flag is checked, so the check sees any change
+                        // made while this source was indexed. Once the flag is true, this source
+                        // and all later ones are skipped.
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        {
+                            break;
+                        }
+
+                        string PSTFileName = string.Empty;
+                        // If the path has no backslash, PSTFileName stays empty. The per-source
+                        // folder then becomes the output root plus a trailing "\", so the output
+                        // lands in the root itself.
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+
+                        string destdirectory = string.Empty;
+                        // When checked, every source writes into the same root folder, so output
+                        // from several sources with matching folder names ends up side by side
+                        // there. When unchecked, each source gets a subfolder named after its
+                        // file, extension included. For example, "C:\in\a.mbox" goes to
+                        // "<output>\a.mbox".
+                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        else
+                        {
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            // CreateDirectory does nothing if the folder already exists, so
+                            // rerunning into the same output root reuses the folders.
+                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        }
+                        // The first argument picks the kind of export. This method passes 2, and
+                        // the sibling methods pass 1, 5, 6, 7, 8, 4, 9 and 3. The source path is
+                        // passed twice, in the sixth and last positions.
+                        ReadFolderStructureAdvance(2, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch 
+                    {
+                    }
+                }
+                string strMessage;
+                // The same flag that ends the loop picks between the stopped and the completed
+                // message. A run cut short still reports the output root where the finished
+                // sources were saved.
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage = Resources.MergeMBOXProceCompl;
+                }
+                // The message shows the trimmed output path, while the folder opened at 74 uses
+                // the text untrimmed.
+                strMessage += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+
+                // This runs after all sources are done and before any message box is shown.
+                physicalMemory();
+                TopMostMessageBox.Show(strMessage, cac05a4a59231ccba516dbda3da7603ab);
+                // The second message appears only when c1e96ba495f65c06f7b5424155dc8d62b is true,
+                // after the first box has been closed.
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage = Resources.FinalMiniDump;
+                    TopMostMessageBox.Show(strMessage, cac05a4a59231ccba516dbda3da7603ab);
+                }
+
+                // Explorer is opened only if the output root exists, so an empty or invalid path
+                // gives no window.
+                if (Directory.Exists(openfolder) == true)
+                {
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                }
+            }
+            catch 
+            {
+            }
+        }
+        /// <summary>
+        /// Same flow as the folder-structure export, but with export kind 1.
+        /// </summary>
+        private void OnClickExportPDFAllInOne_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        // A set flag after indexing ends the loop here as well, so later sources
+                        // are not converted.
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                            break;
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+
+                        string destdirectory = string.Empty;
+                        // With the checkbox set, all sources share the output root. Otherwise each
+                        // source gets its own subfolder named after its full file name.
+                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        else
+                        {
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        }
+                        ReadFolderStructureAdvance(1, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch 
+                    {
+                    }
+                }
+                // Stopped and completed runs both append the same output path to the message.
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+                // The folder is opened only after both message boxes have been dismissed.
+                if (Directory.Exists(openfolder) == true)
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+            }
+            catch { }
+        }
+        /// <summary>
+        /// Same flow with export kind 5.
+        /// </summary>
+        private void OnClickExportEmailPDF_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        {
+                            break;
+                        }
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+
+                        string destdirectory = string.Empty;
+                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        else
+                        {
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        }
+                        ReadFolderStructureAdvance(5, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch 
+                    {
+                    }
+                }
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+
+                if (Directory.Exists(openfolder) == true)
+                {
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                }
+            }
+            catch 
+            { }
+        }
+
+        /// <summary>
+        /// Same flow with export kind 6.
+        /// </summary>
+        private void OnClickExportPRPFFile_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        {
+                            break;
+                        }
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+
+                        string destdirectory = string.Empty;
+                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        else
+                        {
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        }
+                        ReadFolderStructureAdvance(6, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch 
+                    {
+                    }
+                }
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+                if (Directory.Exists(openfolder) == true)
+                {
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Same flow with export kind 7.
+        /// </summary>
+        private void OnClickExportHtml_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                            break;
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+
+                        string destdirectory = string.Empty;
+                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        else
+                        {
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        }
+                        ReadFolderStructureAdvance(7, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch
+                    {
+                    }
+                }
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+              
+                if (Directory.Exists(openfolder) == true)
+                {
+                    System.Diagnostics.Process excel = System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Same flow with export kind 8.
+        /// </summary>
+        private void OnClickExportPSTFile_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                            break;
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+
+                        string destdirectory = string.Empty;
+                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        else
+                        {
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        }
+
+                        ReadFolderStructureAdvance(8, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch 
+                    {
+                    }
+                }
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+                if (Directory.Exists(openfolder) == true)
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Same flow with export kind 4.
+        /// </summary>
+        private void OnClickExportFasta_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                            break;
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+
+                        string destdirectory = string.Empty;
+                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        else
+                        {
+                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        }
+
+                        ReadFolderStructureAdvance(4, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch
+                    {
+                    }
+                }
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+
+                if (Directory.Exists(openfolder) == true)
+                {
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Same flow with export kind 9. After each source is converted, its folder is packed into
+        /// a .tar.gz in the output root, and the folder is removed once the archive is written. The
+        /// final explorer window therefore shows archives rather than folders for the sources that
+        /// packed successfully.
+        /// </summary>
+        private void OnClickExportPST_TAR_File_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                            break;
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                        }
+                        string destdirectory = string.Empty;
+
+                        // Unlike the other exports, this one ignores the checkbox and always uses
+                        // a per-source folder. Each archive has to be built from, and then remove,
+                        // a folder that holds only that source's output.
+                        destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                        DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+
+                        ReadFolderStructureAdvance(9, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+
+                        // The inner try keeps an archiving failure from reaching the per-source
+                        // catch. Either way, the loop moves on to the next source.
+                        try
+                        {
+                            // Called before the archive is built and again at 491 only once the
+                            // archive has been written, so the tracker moves to its second state
+                            // only for a source whose archive exists.
+                            changeMemoryTracker(-1);
+                            Chilkat.Tar tar = new Chilkat.Tar();
+                            // If unlocking fails, nothing is archived and the converted folder is
+                            // left as written.
+                            bool success = tar.UnlockComponent(Resources.SAMPLE_LICENSE_KEY);
+                            if (success == true)
+                            {
+                                // The archive is written in the format named by Resources.UStar.
+                                // AddDirRoot then packs the whole per-source folder, including its
+                                // top-level name.
+                                tar.WriteFormat = Resources.UStar;
+                                success = tar.AddDirRoot(destdirectory);
+                                if (success == true)
+                                {
+                                    // This strips the last extension before naming the archive.
+                                    // For example, "inbox.mbox" becomes "inbox_CONVERTED.tar.gz",
+                                    // and a name with no dot is kept whole. "a.b.mbox" keeps
+                                    // "a.b".
+                                    int indexOfDot = PSTFileName.LastIndexOf('.');
+                                    if (indexOfDot != -1)
+                                        PSTFileName = PSTFileName.Remove(indexOfDot, PSTFileName.Length - indexOfDot);
+                                    // The archive goes into the root output folder, not into
+                                    // destdirectory. That keeps it out of the folder being packed
+                                    // and out of the folder deleted at 492.
+                                    string tarFilePath = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName + "_CONVERTED.tar.gz";
+                                    success = tar.WriteTarGz(tarFilePath);
+                                    if (success == true)
+                                    {
+                                        changeMemoryTracker(-2);
+                                        // The per-source folder is deleted only after WriteTarGz
+                                        // succeeds. If unlocking, adding the folder or writing
+                                        // fails, the converted files stay in place uncompressed,
+                                        // and the empty catch shows nothing to the user.
+                                        Directory.Delete(destdirectory, true);
+                                    }
+                                }
+                            }
+                        }
+                        catch {}
+                    }
+                    catch
+                    {
+                    }
+                }
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+                if (Directory.Exists(openfolder) == true)
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Same flow with export kind 3. The output folder always comes from the source's file
+        /// name, and the file name is also stored in cf8db5fa8f74dfa48a9d5ecd99a9b704e before
+        /// conversion.
+        /// </summary>
+        private void OnClickExportEmail_MO()
+        {
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                            break;
+
+                        string PSTFileName = string.Empty;
+                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (indexOfSlash != -1)
+                        {
+                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            // cf8db5fa8f74dfa48a9d5ecd99a9b704e is updated only when the path
+                            // contains a backslash. Otherwise it keeps the value from the previous
+                            // source or earlier code.
+                            cf8db5fa8f74dfa48a9d5ecd99a9b704e = PSTFileName;
+                        }
+                        string destdirectory = string.Empty;
+
+                        // This export also always gets a per-source folder, whatever the checkbox
+                        // says.
+                        destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                        DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+
+                        ReadFolderStructureAdvance(3, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                    }
+                    catch
+                    {
+                    }
+                }
+                string strMessage1;
+                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                {
+                    strMessage1 = Resources.MergeMBOXProceStop;
+                }
+                else
+                {
+                    strMessage1 = Resources.MergeMBOXProceCompl;
+                }
+                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+
+                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                physicalMemory();
+                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                {
+                    strMessage1 = Resources.FinalMiniDump;
+                    TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                }
+
+                if (Directory.Exists(openfolder) == true)
+                {
+                    System.Diagnostics.Process excel = System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                }
+            }
+            catch 
+            { 
+            }
+        }
+        #endregion Menu item events
+    }
+}

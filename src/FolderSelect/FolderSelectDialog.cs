@@ -53,9 +53,9 @@ namespace FolderSelect
         {
             UInt32 dwFlags;
             bool result = false;
-            // Major version 6 and above gets the modern IFileDialog. Older systems use
-            // FolderBrowserDialog.
-            if (Environment.OSVersion.Version.Major >= 6)
+            // Windows major version 6 and above gets the modern IFileDialog. Older systems and
+            // other platforms (Mono reports its kernel's version) use FolderBrowserDialog.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 6)
             {
                 // The modern dialog is reached through internal Windows Forms members by
                 // reflection, so these member names must match the loaded System.Windows.Forms.

@@ -19,7 +19,7 @@ namespace PSTRepairWizard.RTFConversion
             {
                 localByte = _rtf;
                 StylePortionManipulator stylePortion = new StylePortionManipulator(_rtf);
-                List<int> findCorrectFContent = ConstantFunctions._PatternMatch(_rtf, PSTRepairResources._FONTTBFHEADERPATTERN);
+                List<int> findCorrectFContent = ConstantFunctions._PatternMatch(System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(_rtf), PSTRepairResources._FONTTBFHEADERPATTERN);
                 char[] lhs = null;
                 char[] rhs = null;
                 // The common header pattern is searched only when the first pattern finds nothing.
@@ -50,7 +50,7 @@ namespace PSTRepairWizard.RTFConversion
                     if (string.IsNullOrEmpty(stylePortion._styleString) == true)
                     {
 
-                        findCorrectFContent = ConstantFunctions._PatternMatch(_rtf, PSTRepairResources._FONTTABLECOMMONHEADERPATTERN);
+                        findCorrectFContent = ConstantFunctions._PatternMatch(System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(_rtf), PSTRepairResources._FONTTABLECOMMONHEADERPATTERN);
 
                         if (findCorrectFContent.Count > 0)
                         {
@@ -66,7 +66,7 @@ namespace PSTRepairWizard.RTFConversion
                     }
                     else
                     {
-                        findCorrectFContent = ConstantFunctions._PatternMatch(_rtf, PSTRepairResources._FONTTABLECOMMONHEADERPATTERN);
+                        findCorrectFContent = ConstantFunctions._PatternMatch(System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(_rtf), PSTRepairResources._FONTTABLECOMMONHEADERPATTERN);
 
                         if (findCorrectFContent.Count > 0)
                         {

@@ -1,0 +1,248 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Aspose.Email.Storage.Pst;
+using FolderSelect;
+using PSTRepairWizard.GUI;
+
+namespace PSTRepairWizard
+{
+    public partial class MainWindow : Form
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+            _MainWindowForm = this;
+            objFormController = new PSTRepairFormController();
+            c56037dc7ba2a2963a5a0441281125807 = objFormController;
+            cmbFormat.SelectedIndex = 0;
+            cmbSplitSize.SelectedIndex = 0;
+            btnStop.Enabled = false;
+            // One plain glyph per tree icon index the tree builder gives.
+            Color[] iconColors = { Color.Gray, Color.Gray, Color.Red, Color.Green, Color.Gold, Color.Orange, Color.Goldenrod, Color.Gray,
+                Color.SteelBlue, Color.Gray, Color.Gray, Color.Gray, Color.Gray, Color.Purple, Color.Gray, Color.Gray, Color.Gray, Color.Brown, Color.Teal };
+            foreach (Color color in iconColors)
+            {
+                Bitmap icon = new Bitmap(16, 16);
+                using (Graphics graphics = Graphics.FromImage(icon))
+                using (Brush brush = new SolidBrush(color))
+                {
+                    graphics.FillRectangle(brush, 1, 3, 14, 10);
+                }
+                imgFolders.Images.Add(icon);
+            }
+            StorageFile.InitializeVramWriting();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            objFormController._CloseFileHandles();
+            StorageFile.DeleteFile();
+            base.OnFormClosed(e);
+        }
+
+        #region Events
+
+        private void btnAddFiles_Click(object sender, EventArgs e)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Multiselect = true;
+                dialog.Filter = "PST files (*.pst)|*.pst|All files (*.*)|*.*";
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                    return;
+                foreach (string fileName in dialog.FileNames)
+                    srcMBoxFileIndex(ToWindowsPath(fileName));
+            }
+        }
+
+        private void lstFiles_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (lstFiles.SelectedItem == null)
+                return;
+            CloseInTree((string)lstFiles.SelectedItem);
+            ShowTree(objFormController._PstObj.PstTree);
+        }
+
+        private void cmbSplitSize_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            c6285ec24696a664fbda25cee80197fb8 = cmbSplitSize.SelectedIndex;
+        }
+
+        /// <summary>
+        /// A PST file is chosen with the save dialog; every other destination is a folder.
+        /// </summary>
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            if (cmbFormat.SelectedIndex == 0 && !c9352357ed6b8e8840e8d156b8ea78f06.Checked)
+            {
+                if (c3694e7237c16ebb17f3724268545ea8b.ShowDialog(this) == DialogResult.OK)
+                    cc5a8785b522b196ccb7364c5fc5bcbd3.Text = ToWindowsPath(c3694e7237c16ebb17f3724268545ea8b.FileName);
+            }
+            else
+            {
+                FolderSelectDialog dialog = new FolderSelectDialog();
+                dialog.Title = "Select the destination folder";
+                if (dialog.ShowDialog(Handle))
+                    cc5a8785b522b196ccb7364c5fc5bcbd3.Text = ToWindowsPath(dialog.FileName);
+            }
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+            if (cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim().Length == 0)
+            {
+                TopMostMessageBox.Show("Please choose where to save.", cac05a4a59231ccba516dbda3da7603ab);
+                return;
+            }
+            int kind = cmbFormat.SelectedIndex;
+            LoadProcess();
+            Thread worker = new Thread(() => RunSave(kind));
+            worker.IsBackground = true;
+            worker.SetApartmentState(ApartmentState.STA);
+            worker.Start();
+        }
+
+        private void btnStop_Click(object sender, EventArgs e)
+        {
+            ce0bfb3c1087887e5f6d525b2ea917deb = true;
+        }
+
+        private void btnExportOffice365_Click(object sender, EventArgs e)
+        {
+            ConnectToExchangeOnline();
+        }
+
+        #endregion
+
+        #region Save
+
+        /// <summary>
+        /// Runs the save of the given kind (the format list's index) with fresh flags. The PST save
+        /// unloads the progress state itself.
+        /// </summary>
+        private void RunSave(int kind)
+        {
+            ce0bfb3c1087887e5f6d525b2ea917deb = false;
+            c1e96ba495f65c06f7b5424155dc8d62b = false;
+            c47ed17f26954ffff3c54a0b6d6d8a5e4 = false;
+            c1acfe6be74ff90df4217aeb4a86ee5ab = 0;
+            Action[] saves = { getParameters, OnClickExportPDFAllInOne_MO, OnClickExportFolderStructure_MO, OnClickExportEmail_MO, OnClickExportFasta_MO,
+                OnClickExportEmailPDF_MO, OnClickExportPRPFFile_MO, OnClickExportHtml_MO, OnClickExportPSTFile_MO, OnClickExportPST_TAR_File_MO };
+            saves[kind]();
+            if (kind != 0)
+                UnLoadProcess();
+        }
+
+        private void ReadFolderStructureAdvance(int kind, PSTRepairCustomTreeNode node, PSTRepairCustomTreeNode parentNode, FolderInfo folderInfo, string destDirectory, string sourcePath, string folderPath, string parentFolderPath, string sourceFile)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+
+        #region Scan
+
+        /// <summary>
+        /// Makes the file the current one and shows its tree: a new file is scanned and added to
+        /// the loaded files, a loaded one is brought back.
+        /// </summary>
+        private void srcMBoxFileIndex(string path)
+        {
+            throw new NotImplementedException();
+        }
+
+        private void ShowTree(PSTRepairCustomTreeNode tree)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<PSTRepairCustomTreeNode>(ShowTree), tree);
+                return;
+            }
+            treeFolders.Nodes.Clear();
+            if (tree != null)
+                treeFolders.Nodes.Add(tree);
+        }
+
+        /// <summary>
+        /// The save routines take a path apart at backslashes; a path from this machine's dialogs is
+        /// given to them in that form.
+        /// </summary>
+        private static string ToWindowsPath(string path)
+        {
+            return path.Replace('/', '\\');
+        }
+
+        #endregion
+
+        #region Status and progress
+
+        public void DisplayStatus(string status)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string>(DisplayStatus), status);
+                return;
+            }
+            txtStatus.AppendText(status);
+        }
+
+        /// <summary>
+        /// Appends a line to the log file beside the output.
+        /// </summary>
+        public void LogWrite(string message)
+        {
+            try
+            {
+                string destination = cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                string folder = Directory.Exists(destination) ? destination : Path.GetDirectoryName(destination);
+                File.AppendAllText(Path.Combine(folder, "PSTRepairWizard.log"), DateTime.Now.ToString("s") + " " + message + Environment.NewLine);
+            }
+            catch { }
+        }
+
+        private void LoadProcess()
+        {
+            SetProcessRunning(true);
+        }
+
+        private void UnLoadProcess()
+        {
+            SetProcessRunning(false);
+        }
+
+        /// <summary>
+        /// While a save runs, only Stop can be used.
+        /// </summary>
+        private void SetProcessRunning(bool running)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<bool>(SetProcessRunning), running);
+                return;
+            }
+            foreach (Control control in grpSave.Controls)
+                control.Enabled = !running;
+            btnAddFiles.Enabled = lstFiles.Enabled = treeFolders.Enabled = grpOffice365.Enabled = !running;
+            btnStop.Enabled = running;
+        }
+
+        /// <summary>
+        /// Gives back the memory the finished sources held.
+        /// </summary>
+        private void physicalMemory()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        private void changeMemoryTracker(int state)
+        {
+            memoryTracker = state;
+        }
+
+        #endregion
+    }
+}

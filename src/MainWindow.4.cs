@@ -151,19 +151,47 @@ namespace PSTRepairWizard
         /// </summary>
         private void srcMBoxFileIndex(string path)
         {
-            throw new NotImplementedException();
+            PSTRepairCustomTreeNode tree;
+            if (srcMboxFiles.Contains(path))
+            {
+                CloseInTree(path);
+                tree = objFormController._PstObj.PstTree;
+            }
+            else
+            {
+                DisplayStatus("Reading " + path + "\r\n");
+                objFormController._CloseFileHandles();
+                tree = objFormController._AddPSTFile(path);
+                if (tree == null)
+                {
+                    TopMostMessageBox.Show(path + " is not a PST file that can be read.", cac05a4a59231ccba516dbda3da7603ab);
+                    return;
+                }
+                srcMboxFiles.Add(path);
+                OnWindow(() => lstFiles.Items.Add(path));
+            }
+            ShowTree(tree);
         }
 
         private void ShowTree(PSTRepairCustomTreeNode tree)
         {
-            if (InvokeRequired)
+            OnWindow(() =>
             {
-                Invoke(new Action<PSTRepairCustomTreeNode>(ShowTree), tree);
-                return;
-            }
-            treeFolders.Nodes.Clear();
-            if (tree != null)
-                treeFolders.Nodes.Add(tree);
+                treeFolders.Nodes.Clear();
+                if (tree != null)
+                    treeFolders.Nodes.Add(tree);
+            });
+        }
+
+        /// <summary>
+        /// Runs the action on the window's thread, from a save's worker thread too.
+        /// </summary>
+        private void OnWindow(Action action)
+        {
+            if (InvokeRequired)
+                Invoke(action);
+            else
+                action();
         }
 
         /// <summary>
@@ -181,12 +209,7 @@ namespace PSTRepairWizard
 
         public void DisplayStatus(string status)
         {
-            if (InvokeRequired)
-            {
-                BeginInvoke(new Action<string>(DisplayStatus), status);
-                return;
-            }
-            txtStatus.AppendText(status);
+            OnWindow(() => txtStatus.AppendText(status));
         }
 
         /// <summary>
@@ -218,15 +241,13 @@ namespace PSTRepairWizard
         /// </summary>
         private void SetProcessRunning(bool running)
         {
-            if (InvokeRequired)
+            OnWindow(() =>
             {
-                Invoke(new Action<bool>(SetProcessRunning), running);
-                return;
-            }
-            foreach (Control control in grpSave.Controls)
-                control.Enabled = !running;
-            btnAddFiles.Enabled = lstFiles.Enabled = treeFolders.Enabled = grpOffice365.Enabled = !running;
-            btnStop.Enabled = running;
+                foreach (Control control in grpSave.Controls)
+                    control.Enabled = !running;
+                btnAddFiles.Enabled = lstFiles.Enabled = treeFolders.Enabled = grpOffice365.Enabled = !running;
+                btnStop.Enabled = running;
+            });
         }
 
         /// <summary>

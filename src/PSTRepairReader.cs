@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace PSTRepairWizard
@@ -37,6 +38,7 @@ namespace PSTRepairWizard
         public byte CryptMethod;
         private PSTRepairType fileType;
         private FileStream stream;
+        private Dictionary<string, int> namedProperties;
 
         // [MS-PST] 5.1: mpbbR, then mpbbS; mpbbI, the inverse of mpbbR, is made from it.
         private static readonly byte[] mpbbR = {
@@ -610,10 +612,37 @@ namespace PSTRepairWizard
         {
             byte[] data;
             if (properties.TryGetValue(id << 16 | PT_UNICODE, out data))
-                return PSTRepairTableItemName.GetTableItemName(data, PT_UNICODE) ?? "";
+                return (PSTRepairTableItemName.GetTableItemName(data, PT_UNICODE) ?? "").TrimEnd('\0');
             if (properties.TryGetValue(id << 16 | PT_STRING8, out data))
                 return PSTRepairTableItemName.GetTableItemName(data, PT_STRING8) ?? "";
             return null;
+        }
+
+        /// <summary>
+        /// The id a named property (property set and numeric id) has in this file, from the
+        /// name-to-id map; 0 when the file names no such property.
+        /// </summary>
+        public int GetNamedPropertyId(Guid propertySet, int lid)
+        {
+            if (namedProperties == null)
+            {
+                namedProperties = new Dictionary<string, int>();
+                Dictionary<int, byte[]> map = ReadNodeProperties(NID_NAME_TO_ID_MAP);
+                byte[] guids, entries;
+                if (map.TryGetValue(0x0002 << 16 | PT_BINARY, out guids) && map.TryGetValue(0x0003 << 16 | PT_BINARY, out entries))
+                {
+                    for (int offset = 0; offset + 8 <= entries.Length; offset += 8)
+                    {
+                        int guidIndex = BitConverter.ToUInt16(entries, offset + 4);
+                        if ((guidIndex & 1) != 0 || (guidIndex >> 1) < 3)
+                            continue;
+                        Guid guid = new Guid(new ArraySegment<byte>(guids, ((guidIndex >> 1) - 3) * 16, 16).ToArray());
+                        namedProperties[guid + ":" + BitConverter.ToInt32(entries, offset)] = 0x8000 + BitConverter.ToUInt16(entries, offset + 6);
+                    }
+                }
+            }
+            int id;
+            return namedProperties.TryGetValue(propertySet + ":" + lid, out id) ? id : 0;
         }
 
         /// <summary>

@@ -12,8 +12,9 @@ namespace PSTRepairWizard
         public const string _FONTTBFHEADERPATTERN = "{\\*\\htmltag";
         // Where the text of any other RTF body begins: its first paragraph.
         public const string _FONTTABLECOMMONHEADERPATTERN = "\\pard";
-        // The field of a hyperlink that the RTF carries beside its HTML link.
-        public const string _BeginLink = "{\\field";
-        public const string _EndLink = "\\fldrslt";
+        // A conditional comment (Office's VML and XML blocks) in the HTML; the end marker is the
+        // 9 characters the removal takes in.
+        public const string _BeginLink = "<!--[if";
+        public const string _EndLink = "endif]-->";
     }
 }

@@ -68,9 +68,9 @@ namespace PSTRepairWizard.RTFConversion
         }
 
         /// <summary>
-        /// If the next character is a brace, it blanks the current one and steps onto that brace.
-        /// Otherwise it returns true only for a brace, so a backslash gets false and goes to
-        /// RemoveTagName. Reading past the end returns false.
+        /// Blanks an RTF group brace. A backslash before a brace escapes it: the backslash is blanked
+        /// and the brace is stepped onto, so it stays as text. Any other backslash gets false and goes
+        /// to RemoveTagName. Reading past the end returns false.
         /// </summary>
         private bool RemoveNonHTMLBracket()
         {
@@ -78,13 +78,17 @@ namespace PSTRepairWizard.RTFConversion
             {
                 if (!(localRTF[currentIndex + 1] == '{' || localRTF[currentIndex + 1] == '}'))
                 {
-                    return !(localRTF[currentIndex] == '{' || localRTF[currentIndex] == '}') ? false : true;
-
+                    if (!(localRTF[currentIndex] == '{' || localRTF[currentIndex] == '}'))
+                        return false;
+                    localRTF[currentIndex] = '~';
+                    return true;
                 }
                 else
                 {
+                    bool escaped = localRTF[currentIndex] == (char)92;
                     localRTF[currentIndex] = '~';
-                    currentIndex++;
+                    if (escaped)
+                        currentIndex++;
                     return true;
                 }
             }

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
 using FolderSelect;
 using PSTRepairWizard.GUI;
@@ -136,9 +138,112 @@ namespace PSTRepairWizard
                 UnLoadProcess();
         }
 
-        private void ReadFolderStructureAdvance(int kind, PSTRepairCustomTreeNode node, PSTRepairCustomTreeNode parentNode, FolderInfo folderInfo, string destDirectory, string sourcePath, string folderPath, string parentFolderPath, string sourceFile)
+        /// <summary>
+        /// Walks the checked folders below node and saves their items in the given kind (the
+        /// format list's index). Kind 0 writes into folderInfo, the source's folder in the open PST;
+        /// kinds 8 and 9 first make one PST for the source in destDirectory. folderPath is node's
+        /// path below the source, levels joined by a backslash; parentNode is null at the top.
+        /// </summary>
+        private void ReadFolderStructureAdvance(int kind, PSTRepairCustomTreeNode node, PSTRepairCustomTreeNode parentNode, FolderInfo folderInfo, string destDirectory, string sourcePath, string folderPath, object reserved, string sourceFile)
         {
-            throw new NotImplementedException();
+            if (kind == 8 || kind == 9)
+            {
+                string name = sourcePath.Substring(sourcePath.LastIndexOf('\\') + 1);
+                name = name.Substring(0, name.LastIndexOf('.') == -1 ? name.Length : name.LastIndexOf('.'));
+                c914b4fa623854825d0a4b78a69dfffbc = c4944f96cd48b77f2a70027f2dfcbbb7c = destDirectory + PSTRepairCommonFunctions.FOLDER_SEPERATOR + name + PSTRepairCommonFunctions.FOLDER_EXTENSION;
+                cee63f88b698275334680955e297d0abe = name;
+                cba399bdd07311f5c4ec8b43dda2965bf = sourcePath;
+                c88a0014db3eefe8d78fe6d369ad43299 = PersonalStorage.Create(c914b4fa623854825d0a4b78a69dfffbc, FileFormatVersion.Unicode);
+                c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(name);
+                ReadFolderStructureAdvance(0, node, null, c88a0014db3eefe8d78fe6d369ad43299.RootFolder, destDirectory, sourcePath, folderPath, reserved, sourceFile);
+                c88a0014db3eefe8d78fe6d369ad43299.Dispose();
+                return;
+            }
+            if (parentNode == null)
+            {
+                sourceFolder = folderInfo;
+                sourceSplitCount = c1acfe6be74ff90df4217aeb4a86ee5ab;
+            }
+            foreach (PSTRepairCustomTreeNode child in node.Nodes)
+            {
+                if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                    break;
+                if (!child.Checked)
+                    continue;
+                string name = child.Text;
+                if (child.treeItem != null && child.treeItem.MessageCount > 0 && name.EndsWith(" Items"))
+                    name = name.Substring(0, name.LastIndexOf(" : "));
+                string childPath = folderPath.Length == 0 ? name : folderPath + "\\" + name;
+                DisplayStatus("Saving : " + childPath + "\r\n");
+                FolderInfo childFolder = null;
+                if (kind == 0)
+                    childFolder = GetPstFolder(childPath, child.ImageIndex == 2 ? "IPF.Appointment" : null);
+                foreach (_64Bit_DescriptorItem item in GetNodeItems(child))
+                {
+                    if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                        break;
+                    try
+                    {
+                        PSTRepairReader pstObj = objFormController._PstObj;
+                        PSTRepairEmailItemsReader email = new PSTRepairEmailItemsReader(ref pstObj, item);
+                        if (kind == 0)
+                        {
+                            if (c85181dc429161c843b5448a1019b79d3.Checked)
+                                CheckPstSize(ref childFolder, child.FullPath, childPath, child.ImageIndex);
+                            if (PSTRepairMessageItems.GetItemType(PSTRepairReader.GetString(email.Properties, 0x001A)) == PSTRepairTreeItem.PSTRepairItemType.Contact)
+                                childFolder.AddMapiMessageItem(ConvertContactItems(new PSTRepairContactReader(ref pstObj, item)));
+                            else
+                            {
+                                string messageFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".msg");
+                                ConvertEmailItems(email, messageFile);
+                                try
+                                {
+                                    childFolder.AddMessage(MapiMessage.Load(messageFile));
+                                }
+                                finally
+                                {
+                                    File.Delete(messageFile);
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        LogWrite("Item " + item.offsetItemIdentifier + " of " + childPath + " in " + sourcePath + " was not saved: " + e.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                    }
+                }
+                ReadFolderStructureAdvance(kind, child, node, childFolder, destDirectory, sourcePath, childPath, reserved, sourceFile);
+            }
+        }
+
+        /// <summary>
+        /// The folder at path below the source's folder in the PST being written, made where it is
+        /// missing. After a split the source's folder is the one the new file was given.
+        /// </summary>
+        private FolderInfo GetPstFolder(string path, string containerClass)
+        {
+            FolderInfo folder = c1acfe6be74ff90df4217aeb4a86ee5ab != sourceSplitCount ? c40f1f0d6b632a0999ae1004a8cd35251 : sourceFolder;
+            string[] names = path.Split('\\');
+            for (int level = 0; level < names.Length; level++)
+                folder = folder.GetSubFolder(names[level]) ?? folder.AddSubFolder(names[level], level == names.Length - 1 ? containerClass : null);
+            return folder;
+        }
+
+        /// <summary>
+        /// The items of a folder of the tree: those of its node, or those found by their data.
+        /// </summary>
+        private List<_64Bit_DescriptorItem> GetNodeItems(PSTRepairCustomTreeNode node)
+        {
+            if (node.treeItem == null)
+                return new List<_64Bit_DescriptorItem>();
+            PSTRepairReader pstObj = objFormController._PstObj;
+            PSTRepairMessageItems items = new PSTRepairMessageItems(ref pstObj, node.treeItem);
+            if (node.treeItem.Identifier == 0)
+                items.ReadEmailItems(node.treeItem.LostEmailIdentifiers);
+            else
+                items.ReadEmailItems((int)node.treeItem.Identifier);
+            return items.EmailItems;
         }
 
         #endregion

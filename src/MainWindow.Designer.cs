@@ -299,6 +299,9 @@ namespace PSTRepairWizard
         // Split size index (0: 2 GB, 1: 5 GB, 2: 10 GB, 3: 20 GB) and split file counter.
         private int c6285ec24696a664fbda25cee80197fb8;
         private int c1acfe6be74ff90df4217aeb4a86ee5ab;
+        // The folder the current source is saved into and the split count when it began.
+        private FolderInfo sourceFolder;
+        private int sourceSplitCount;
         // State of the archive step of the PST + TAR save.
         private int memoryTracker;
         // Office 365.

@@ -72,6 +72,7 @@ namespace PSTRepairWizard
 					try
 						{	
 							LogWrite(srcMboxFiles[i].ToString());
+							srcMBoxFileIndex(srcMboxFiles[i].ToString());
 
 								// The flag is checked before each source. Once it is set, the
 								// remaining sources are not started.

@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace PSTRepairWizard.Tests
+{
+    public class SaveTests
+    {
+        private static MainWindow Load(params string[] samples)
+        {
+            MainWindow window = new MainWindow();
+            foreach (string sample in samples)
+                TestSupport.Call(window, "srcMBoxFileIndex", TestSupport.Sample(sample));
+            return window;
+        }
+
+        private static void Set(MainWindow window, string destination, bool perSource = false, bool toFolder = false)
+        {
+            TestSupport.Field<TextBox>(window, "cc5a8785b522b196ccb7364c5fc5bcbd3").Text = destination.Replace('/', '\\');
+            TestSupport.Field<CheckBox>(window, "c324894aee087235d1d04a34ce0226911").Checked = perSource;
+            TestSupport.Field<CheckBox>(window, "c9352357ed6b8e8840e8d156b8ea78f06").Checked = toFolder;
+        }
+
+        [Fact]
+        public void SavesAllSourcesIntoOnePstFileLeavingOutUncheckedFolders()
+        {
+            string output = Path.Combine(TestSupport.NewFolder(), "all.pst");
+            using (MainWindow window = Load("unicode-enron-71-emails.pst", "ansi-one-email.pst"))
+            {
+                Set(window, output);
+                TreeNode systems = FindNode(window, "unicode-enron-71-emails.pst", "Systems : 7 Items");
+                systems.Checked = false;
+
+                List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
+
+                Assert.StartsWith(PSTRepairCommonFunctions.mboxFolderCreated, messages.First());
+                Dictionary<string, byte[]> entries = TestSupport.PstEntries(output);
+                List<string> mails = entries.Keys.Where(k => k.EndsWith(".msg")).ToList();
+                Assert.Equal(72 - 7, mails.Count);
+                Assert.Contains("unicode-enron-71-emails/Top of Personal Folders/lokay-m/MLOKAY (Non-Privileged)/TW-Commercial Group/", entries.Keys);
+                Assert.DoesNotContain(entries.Keys, k => k.Contains("/Systems/"));
+                Assert.Equal("Here is a sample message", TestSupport.MsgSubject(entries[mails.Single(k => k.StartsWith("ansi-one-email/"))]));
+            }
+        }
+
+        [Fact]
+        public void SavesOnePstPerSourceIntoAFolder()
+        {
+            string folder = TestSupport.NewFolder();
+            using (MainWindow window = Load("unicode-calendar-contacts.pst", "ansi-one-email.pst"))
+            {
+                Set(window, folder, perSource: true, toFolder: true);
+
+                TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
+
+                Dictionary<string, byte[]> calendar = TestSupport.PstEntries(Path.Combine(folder, "unicode-calendar-contacts.pst"));
+                Assert.Contains("Top of Personal Folders/Calendar/0001.msg", calendar.Keys);
+                Assert.Contains("FN:contact name 1", System.Text.Encoding.UTF8.GetString(calendar["Top of Personal Folders/Contacts/0002.vcf"]));
+                Assert.Single(TestSupport.PstEntries(Path.Combine(folder, "ansi-one-email.pst")).Keys, k => k.EndsWith(".msg"));
+            }
+        }
+
+        [Theory]
+        [InlineData("OnClickExportPSTFile_MO")]
+        [InlineData("OnClickExportPST_TAR_File_MO")]
+        public void PstFileKindsMakeOnePstPerSourceThatStaysUnpacked(string save)
+        {
+            string folder = TestSupport.NewFolder();
+            using (MainWindow window = Load("unicode-one-email.pst", "ansi-one-email.pst"))
+            {
+                Set(window, folder);
+
+                TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, save));
+
+                foreach (string name in new[] { "unicode-one-email", "ansi-one-email" })
+                    Assert.Single(TestSupport.PstEntries(Path.Combine(folder, name + ".pst", name + ".pst")).Keys, k => k.EndsWith(".msg"));
+                Assert.Empty(Directory.GetFiles(folder, "*.tar.gz"));
+            }
+        }
+
+        [Fact]
+        public void PstPastTheSplitSizeContinuesInANewFileWithTheFolderPathRebuilt()
+        {
+            string folder = TestSupport.NewFolder();
+            string full = Path.Combine(folder, "full.pst");
+            using (FileStream sparse = File.Create(full))
+                sparse.SetLength(2147483648L + 1);
+            using (MainWindow window = Load("unicode-one-email.pst"))
+            {
+                Aspose.Email.Storage.Pst.PersonalStorage first = Aspose.Email.Storage.Pst.PersonalStorage.Create(Path.Combine(folder, "out.pst"), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                TestSupport.SetField(window, "c88a0014db3eefe8d78fe6d369ad43299", first);
+                TestSupport.SetField(window, "c914b4fa623854825d0a4b78a69dfffbc", Path.Combine(folder, "out.pst"));
+                TestSupport.SetField(window, "c4944f96cd48b77f2a70027f2dfcbbb7c", full);
+                TestSupport.SetField(window, "cee63f88b698275334680955e297d0abe", "out");
+                TestSupport.SetField(window, "cba399bdd07311f5c4ec8b43dda2965bf", TestSupport.Sample("unicode-one-email.pst"));
+                object[] arguments = { first.RootFolder, "", "Top of Outlook data file\\Sample1", 8 };
+
+                TestSupport.Call(window, "CheckPstSize", arguments);
+                ((Aspose.Email.Storage.Pst.FolderInfo)arguments[0]).AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(new Aspose.Email.MailMessage { Subject = "next" }, null));
+                TestSupport.Field<Aspose.Email.Storage.Pst.PersonalStorage>(window, "c88a0014db3eefe8d78fe6d369ad43299").Dispose();
+
+                Assert.Equal("next", TestSupport.MsgSubject(TestSupport.PstEntries(Path.Combine(folder, "out_1.pst"))["unicode-one-email/Top of Outlook data file/Sample1/0001.msg"]));
+            }
+        }
+
+        [Fact]
+        public void StoppedSaveEndsWithTheStoppedMessageAndEmptyDestinationIsRefused()
+        {
+            string output = Path.Combine(TestSupport.NewFolder(), "stopped.pst");
+            using (MainWindow window = Load("unicode-one-email.pst"))
+            {
+                Set(window, "");
+                Assert.Equal(new[] { "Please choose where to save." }, TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "btnSave_Click", null, null)));
+
+                Set(window, output);
+                TestSupport.SetField(window, "ce0bfb3c1087887e5f6d525b2ea917deb", true);
+                List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
+
+                Assert.StartsWith(PSTRepairCommonFunctions.MsgFolderCreated, messages.First());
+                Assert.DoesNotContain(TestSupport.PstEntries(output).Keys, k => k.EndsWith(".msg"));
+            }
+        }
+
+        private static TreeNode FindNode(MainWindow window, string sample, string text)
+        {
+            TestSupport.Call(window, "srcMBoxFileIndex", TestSupport.Sample(sample));
+            TreeView tree = window.Controls.OfType<TreeView>().Single();
+            return All(tree.Nodes.Cast<TreeNode>()).Single(n => n.Text == text);
+        }
+
+        private static IEnumerable<TreeNode> All(IEnumerable<TreeNode> nodes)
+        {
+            return nodes.SelectMany(n => new[] { n }.Concat(All(n.Nodes.Cast<TreeNode>())));
+        }
+    }
+}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using Aspose.Email.Mapi;
@@ -178,6 +179,11 @@ namespace PSTRepairWizard
                 FolderInfo childFolder = null;
                 if (kind == 0)
                     childFolder = GetPstFolder(childPath, child.ImageIndex == 2 ? "IPF.Appointment" : null);
+                // Every other kind but 3 mirrors the tree as directories.
+                string childDirectory = kind == 3 ? destDirectory : PSTRepairItemWriter.UniqueFileName(destDirectory, name, "");
+                if (kind != 0 && kind != 3)
+                    Directory.CreateDirectory(childDirectory);
+                List<string> folderLines = new List<string>();
                 foreach (_64Bit_DescriptorItem item in GetNodeItems(child))
                 {
                     if (ce0bfb3c1087887e5f6d525b2ea917deb)
@@ -186,7 +192,33 @@ namespace PSTRepairWizard
                     {
                         PSTRepairReader pstObj = objFormController._PstObj;
                         PSTRepairEmailItemsReader email = new PSTRepairEmailItemsReader(ref pstObj, item);
-                        if (kind == 0)
+                        string subject = email.GetEmailSubject();
+                        if (kind == 1 || kind == 5)
+                        {
+                            List<string> lines = PSTRepairItemWriter.GetHeader(email);
+                            lines.Add("");
+                            lines.AddRange(PSTRepairItemWriter.GetLines(PSTRepairItemWriter.GetBodyText(email)));
+                            lines.Add("");
+                            if (kind == 5)
+                                PSTRepairItemWriter.WritePdf(PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".pdf"), lines);
+                            folderLines.AddRange(lines);
+                        }
+                        else if (kind == 2 || kind == 3)
+                            ConvertEmailItems(email, PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".msg"));
+                        else if (kind == 4)
+                        {
+                            folderLines.Add(">" + subject);
+                            folderLines.AddRange(PSTRepairItemWriter.GetLines(PSTRepairItemWriter.GetBodyText(email)));
+                        }
+                        else if (kind == 6)
+                            File.WriteAllLines(PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".prpf"), PSTRepairItemWriter.GetPropertyLines(email.Properties));
+                        else if (kind == 7)
+                        {
+                            string html = email.GetHTMLBody() ?? email.GetRTFBody();
+                            html = html ?? "<pre>" + WebUtility.HtmlEncode(email.GetTextBody()) + "</pre>";
+                            File.WriteAllText(PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".html"), "<pre>" + WebUtility.HtmlEncode(string.Join("\r\n", PSTRepairItemWriter.GetHeader(email))) + "</pre>\r\n" + html);
+                        }
+                        else if (kind == 0)
                         {
                             if (c85181dc429161c843b5448a1019b79d3.Checked)
                                 CheckPstSize(ref childFolder, child.FullPath, childPath, child.ImageIndex);
@@ -213,7 +245,11 @@ namespace PSTRepairWizard
                         c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
-                ReadFolderStructureAdvance(kind, child, node, childFolder, destDirectory, sourcePath, childPath, reserved, sourceFile);
+                if (kind == 1 && folderLines.Count > 0)
+                    PSTRepairItemWriter.WritePdf(PSTRepairItemWriter.UniqueFileName(childDirectory, name, ".pdf"), folderLines);
+                if (kind == 4 && folderLines.Count > 0)
+                    File.WriteAllLines(PSTRepairItemWriter.UniqueFileName(childDirectory, name, ".fasta"), folderLines);
+                ReadFolderStructureAdvance(kind, child, node, childFolder, childDirectory, sourcePath, childPath, reserved, sourceFile);
             }
         }
 

@@ -8,29 +8,14 @@ namespace PSTRepairWizard.Tests
 {
     public class SaveTests
     {
-        private static MainWindow Load(params string[] samples)
-        {
-            MainWindow window = new MainWindow();
-            foreach (string sample in samples)
-                TestSupport.Call(window, "srcMBoxFileIndex", TestSupport.Sample(sample));
-            return window;
-        }
-
-        private static void Set(MainWindow window, string destination, bool perSource = false, bool toFolder = false)
-        {
-            TestSupport.Field<TextBox>(window, "cc5a8785b522b196ccb7364c5fc5bcbd3").Text = destination.Replace('/', '\\');
-            TestSupport.Field<CheckBox>(window, "c324894aee087235d1d04a34ce0226911").Checked = perSource;
-            TestSupport.Field<CheckBox>(window, "c9352357ed6b8e8840e8d156b8ea78f06").Checked = toFolder;
-        }
-
         [Fact]
         public void SavesAllSourcesIntoOnePstFileLeavingOutUncheckedFolders()
         {
             string output = Path.Combine(TestSupport.NewFolder(), "all.pst");
-            using (MainWindow window = Load("unicode-enron-71-emails.pst", "ansi-one-email.pst"))
+            using (MainWindow window = TestSupport.LoadWindow("unicode-enron-71-emails.pst", "ansi-one-email.pst"))
             {
-                Set(window, output);
-                TreeNode systems = FindNode(window, "unicode-enron-71-emails.pst", "Systems : 7 Items");
+                TestSupport.SetDestination(window, output);
+                TreeNode systems = TestSupport.FindNode(window, "unicode-enron-71-emails.pst", "Systems : 7 Items");
                 systems.Checked = false;
 
                 List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
@@ -49,9 +34,9 @@ namespace PSTRepairWizard.Tests
         public void SavesOnePstPerSourceIntoAFolder()
         {
             string folder = TestSupport.NewFolder();
-            using (MainWindow window = Load("unicode-calendar-contacts.pst", "ansi-one-email.pst"))
+            using (MainWindow window = TestSupport.LoadWindow("unicode-calendar-contacts.pst", "ansi-one-email.pst"))
             {
-                Set(window, folder, perSource: true, toFolder: true);
+                TestSupport.SetDestination(window, folder, perSource: true, toFolder: true);
 
                 TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
 
@@ -68,9 +53,9 @@ namespace PSTRepairWizard.Tests
         public void PstFileKindsMakeOnePstPerSourceThatStaysUnpacked(string save)
         {
             string folder = TestSupport.NewFolder();
-            using (MainWindow window = Load("unicode-one-email.pst", "ansi-one-email.pst"))
+            using (MainWindow window = TestSupport.LoadWindow("unicode-one-email.pst", "ansi-one-email.pst"))
             {
-                Set(window, folder);
+                TestSupport.SetDestination(window, folder);
 
                 TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, save));
 
@@ -87,7 +72,7 @@ namespace PSTRepairWizard.Tests
             string full = Path.Combine(folder, "full.pst");
             using (FileStream sparse = File.Create(full))
                 sparse.SetLength(2147483648L + 1);
-            using (MainWindow window = Load("unicode-one-email.pst"))
+            using (MainWindow window = TestSupport.LoadWindow("unicode-one-email.pst"))
             {
                 Aspose.Email.Storage.Pst.PersonalStorage first = Aspose.Email.Storage.Pst.PersonalStorage.Create(Path.Combine(folder, "out.pst"), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
                 TestSupport.SetField(window, "c88a0014db3eefe8d78fe6d369ad43299", first);
@@ -109,30 +94,18 @@ namespace PSTRepairWizard.Tests
         public void StoppedSaveEndsWithTheStoppedMessageAndEmptyDestinationIsRefused()
         {
             string output = Path.Combine(TestSupport.NewFolder(), "stopped.pst");
-            using (MainWindow window = Load("unicode-one-email.pst"))
+            using (MainWindow window = TestSupport.LoadWindow("unicode-one-email.pst"))
             {
-                Set(window, "");
+                TestSupport.SetDestination(window, "");
                 Assert.Equal(new[] { "Please choose where to save." }, TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "btnSave_Click", null, null)));
 
-                Set(window, output);
+                TestSupport.SetDestination(window, output);
                 TestSupport.SetField(window, "ce0bfb3c1087887e5f6d525b2ea917deb", true);
                 List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
 
                 Assert.StartsWith(PSTRepairCommonFunctions.MsgFolderCreated, messages.First());
                 Assert.DoesNotContain(TestSupport.PstEntries(output).Keys, k => k.EndsWith(".msg"));
             }
-        }
-
-        private static TreeNode FindNode(MainWindow window, string sample, string text)
-        {
-            TestSupport.Call(window, "srcMBoxFileIndex", TestSupport.Sample(sample));
-            TreeView tree = window.Controls.OfType<TreeView>().Single();
-            return All(tree.Nodes.Cast<TreeNode>()).Single(n => n.Text == text);
-        }
-
-        private static IEnumerable<TreeNode> All(IEnumerable<TreeNode> nodes)
-        {
-            return nodes.SelectMany(n => new[] { n }.Concat(All(n.Nodes.Cast<TreeNode>())));
         }
     }
 }

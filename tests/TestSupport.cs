@@ -66,6 +66,36 @@ namespace PSTRepairWizard.Tests
             return texts;
         }
 
+        public static MainWindow LoadWindow(params string[] samples)
+        {
+            MainWindow window = new MainWindow();
+            foreach (string sample in samples)
+                Call(window, "srcMBoxFileIndex", Sample(sample));
+            return window;
+        }
+
+        public static void SetDestination(MainWindow window, string destination, bool perSource = false, bool toFolder = false)
+        {
+            Field<TextBox>(window, "cc5a8785b522b196ccb7364c5fc5bcbd3").Text = destination.Replace('/', '\\');
+            Field<CheckBox>(window, "c324894aee087235d1d04a34ce0226911").Checked = perSource;
+            Field<CheckBox>(window, "c9352357ed6b8e8840e8d156b8ea78f06").Checked = toFolder;
+        }
+
+        /// <summary>
+        /// The node with that text in the sample's tree, shown in the window's tree view.
+        /// </summary>
+        public static TreeNode FindNode(MainWindow window, string sample, string text)
+        {
+            Call(window, "srcMBoxFileIndex", Sample(sample));
+            TreeView tree = window.Controls.OfType<TreeView>().Single();
+            return All(tree.Nodes.Cast<TreeNode>()).Single(n => n.Text == text);
+        }
+
+        private static IEnumerable<TreeNode> All(IEnumerable<TreeNode> nodes)
+        {
+            return nodes.SelectMany(n => new[] { n }.Concat(All(n.Nodes.Cast<TreeNode>())));
+        }
+
         public static string NewFolder()
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

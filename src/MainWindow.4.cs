@@ -5,9 +5,11 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
+using Aspose.Email.Clients.Exchange;
 using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
 using FolderSelect;
+using Microsoft.Identity.Client;
 using PSTRepairWizard.GUI;
 
 namespace PSTRepairWizard
@@ -37,6 +39,7 @@ namespace PSTRepairWizard
                 imgFolders.Images.Add(icon);
             }
             StorageFile.InitializeVramWriting();
+            pca = PublicClientApplicationBuilder.Create("PSTRepairWizard").Build();
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
@@ -100,7 +103,14 @@ namespace PSTRepairWizard
                 TopMostMessageBox.Show("Please choose where to save.", cac05a4a59231ccba516dbda3da7603ab);
                 return;
             }
-            int kind = cmbFormat.SelectedIndex;
+            StartSave(cmbFormat.SelectedIndex);
+        }
+
+        /// <summary>
+        /// Runs the save of the given kind on a worker thread while the window waits for it.
+        /// </summary>
+        private void StartSave(int kind)
+        {
             LoadProcess();
             Thread worker = new Thread(() => RunSave(kind));
             worker.IsBackground = true;
@@ -115,7 +125,12 @@ namespace PSTRepairWizard
 
         private void btnExportOffice365_Click(object sender, EventArgs e)
         {
-            ConnectToExchangeOnline();
+            if (txtEmail.Text.Trim().Length == 0)
+            {
+                TopMostMessageBox.Show("Please enter the Office 365 address.", cac05a4a59231ccba516dbda3da7603ab);
+                return;
+            }
+            StartSave(10);
         }
 
         #endregion
@@ -123,8 +138,8 @@ namespace PSTRepairWizard
         #region Save
 
         /// <summary>
-        /// Runs the save of the given kind (the format list's index) with fresh flags. The PST save
-        /// unloads the progress state itself.
+        /// Runs the save of the given kind (the format list's index, 10 for Office 365) with fresh
+        /// flags. The PST save unloads the progress state itself.
         /// </summary>
         private void RunSave(int kind)
         {
@@ -133,7 +148,7 @@ namespace PSTRepairWizard
             c47ed17f26954ffff3c54a0b6d6d8a5e4 = false;
             c1acfe6be74ff90df4217aeb4a86ee5ab = 0;
             Action[] saves = { getParameters, OnClickExportPDFAllInOne_MO, OnClickExportFolderStructure_MO, OnClickExportEmail_MO, OnClickExportFasta_MO,
-                OnClickExportEmailPDF_MO, OnClickExportPRPFFile_MO, OnClickExportHtml_MO, OnClickExportPSTFile_MO, OnClickExportPST_TAR_File_MO };
+                OnClickExportEmailPDF_MO, OnClickExportPRPFFile_MO, OnClickExportHtml_MO, OnClickExportPSTFile_MO, OnClickExportPST_TAR_File_MO, ExportToOffice365 };
             saves[kind]();
             if (kind != 0)
                 UnLoadProcess();
@@ -141,9 +156,10 @@ namespace PSTRepairWizard
 
         /// <summary>
         /// Walks the checked folders below node and saves their items in the given kind (the
-        /// format list's index). Kind 0 writes into folderInfo, the source's folder in the open PST;
-        /// kinds 8 and 9 first make one PST for the source in destDirectory. folderPath is node's
-        /// path below the source, levels joined by a backslash; parentNode is null at the top.
+        /// format list's index, 10 for the Office 365 mailbox). Kind 0 writes into folderInfo, the
+        /// source's folder in the open PST; kinds 8 and 9 first make one PST for the source in
+        /// destDirectory. folderPath is node's path below the source, levels joined by a backslash;
+        /// parentNode is null at the top.
         /// </summary>
         private void ReadFolderStructureAdvance(int kind, PSTRepairCustomTreeNode node, PSTRepairCustomTreeNode parentNode, FolderInfo folderInfo, string destDirectory, string sourcePath, string folderPath, object reserved, string sourceFile)
         {
@@ -171,29 +187,40 @@ namespace PSTRepairWizard
                     break;
                 if (!child.Checked)
                     continue;
-                string name = child.Text;
-                if (child.treeItem != null && child.treeItem.MessageCount > 0 && name.EndsWith(" Items"))
-                    name = name.Substring(0, name.LastIndexOf(" : "));
+                string name = GetNodeFolderName(child);
                 string childPath = folderPath.Length == 0 ? name : folderPath + "\\" + name;
                 DisplayStatus("Saving : " + childPath + "\r\n");
                 FolderInfo childFolder = null;
                 if (kind == 0)
                     childFolder = GetPstFolder(childPath, child.ImageIndex == 2 ? "IPF.Appointment" : null);
-                // Every other kind but 3 mirrors the tree as directories.
-                string childDirectory = kind == 3 ? destDirectory : PSTRepairItemWriter.UniqueFileName(destDirectory, name, "");
-                if (kind != 0 && kind != 3)
+                // Kind 10 makes the folder in the mailbox (levels joined by "/"), under the source's
+                // name; contact folders are not made there.
+                ExchangeFolderInfo exchangeFolder = null;
+                if (kind == 10)
+                    recursiveFolderCreate(childPath.LastIndexOf('\\'), folderPath, ref exchangeFolder, childPath.Replace('\\', '/'), null, StrfileLocation, false, true, true, true, true, true, child.ImageIndex);
+                // Kinds 1 to 7 but 3 mirror the tree as directories.
+                string childDirectory = kind == 3 || kind > 7 ? destDirectory : PSTRepairItemWriter.UniqueFileName(destDirectory, name, "");
+                if (kind != 0 && childDirectory != destDirectory)
                     Directory.CreateDirectory(childDirectory);
                 List<string> folderLines = new List<string>();
                 foreach (_64Bit_DescriptorItem item in GetNodeItems(child))
                 {
-                    if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                    if (ce0bfb3c1087887e5f6d525b2ea917deb || (kind == 10 && exchangeFolder == null))
                         break;
                     try
                     {
                         PSTRepairReader pstObj = objFormController._PstObj;
                         PSTRepairEmailItemsReader email = new PSTRepairEmailItemsReader(ref pstObj, item);
                         string subject = email.GetEmailSubject();
-                        if (kind == 1 || kind == 5)
+                        PSTRepairTreeItem.PSTRepairItemType type = PSTRepairMessageItems.GetItemType(PSTRepairReader.GetString(email.Properties, 0x001A));
+                        if (kind == 10)
+                        {
+                            if (type == PSTRepairTreeItem.PSTRepairItemType.Appointment)
+                                Client.CreateAppointment(ConvertEWSToAppointment(new PSTRepairAppointmentReader(ref pstObj, item)), exchangeFolder.Uri);
+                            else if (type != PSTRepairTreeItem.PSTRepairItemType.Contact)
+                                Client.AppendMessage(exchangeFolder.Uri, ConvertToMessage(email));
+                        }
+                        else if (kind == 1 || kind == 5)
                         {
                             List<string> lines = PSTRepairItemWriter.GetHeader(email);
                             lines.Add("");
@@ -222,21 +249,10 @@ namespace PSTRepairWizard
                         {
                             if (c85181dc429161c843b5448a1019b79d3.Checked)
                                 CheckPstSize(ref childFolder, child.FullPath, childPath, child.ImageIndex);
-                            if (PSTRepairMessageItems.GetItemType(PSTRepairReader.GetString(email.Properties, 0x001A)) == PSTRepairTreeItem.PSTRepairItemType.Contact)
+                            if (type == PSTRepairTreeItem.PSTRepairItemType.Contact)
                                 childFolder.AddMapiMessageItem(ConvertContactItems(new PSTRepairContactReader(ref pstObj, item)));
                             else
-                            {
-                                string messageFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".msg");
-                                ConvertEmailItems(email, messageFile);
-                                try
-                                {
-                                    childFolder.AddMessage(MapiMessage.Load(messageFile));
-                                }
-                                finally
-                                {
-                                    File.Delete(messageFile);
-                                }
-                            }
+                                childFolder.AddMessage(ConvertToMessage(email));
                         }
                     }
                     catch (Exception e)
@@ -267,6 +283,33 @@ namespace PSTRepairWizard
         }
 
         /// <summary>
+        /// The email as a message, made by ConvertEmailItems through a temporary .msg file.
+        /// </summary>
+        private MapiMessage ConvertToMessage(PSTRepairEmailItemsReader email)
+        {
+            string messageFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".msg");
+            ConvertEmailItems(email, messageFile);
+            try
+            {
+                return MapiMessage.Load(messageFile);
+            }
+            finally
+            {
+                File.Delete(messageFile);
+            }
+        }
+
+        /// <summary>
+        /// The folder's name: the node's text without the item count the tree builder added.
+        /// </summary>
+        private static string GetNodeFolderName(PSTRepairCustomTreeNode node)
+        {
+            if (node.treeItem != null && node.treeItem.MessageCount > 0 && node.Text.EndsWith(" Items"))
+                return node.Text.Substring(0, node.Text.LastIndexOf(" : "));
+            return node.Text;
+        }
+
+        /// <summary>
         /// The items of a folder of the tree: those of its node, or those found by their data.
         /// </summary>
         private List<_64Bit_DescriptorItem> GetNodeItems(PSTRepairCustomTreeNode node)
@@ -280,6 +323,39 @@ namespace PSTRepairWizard
             else
                 items.ReadEmailItems((int)node.treeItem.Identifier);
             return items.EmailItems;
+        }
+
+        #endregion
+
+        #region Office 365
+
+        /// <summary>
+        /// Signs in, connects to the mailbox of the address given and copies every source's checked
+        /// folders into it, under the source file's name.
+        /// </summary>
+        private void ExportToOffice365()
+        {
+            try
+            {
+                pca.AcquireTokenInteractive(new[] { "https://outlook.office.com/EWS.AccessAsUser.All" }).ExecuteAsync().Wait();
+                ConnectToExchangeOnline();
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    srcMBoxFileIndex(srcMboxFiles[i]);
+                    if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                        break;
+                    StrfileLocation = srcMboxFiles[i].Substring(srcMboxFiles[i].LastIndexOf('\\') + 1);
+                    ReadFolderStructureAdvance(10, objFormController._PstObj.PstTree, null, null, "", srcMboxFiles[i], "", null, srcMboxFiles[i]);
+                }
+                string message = ce0bfb3c1087887e5f6d525b2ea917deb ? Resources.MergeMBOXProceStop : Resources.MergeMBOXProceCompl;
+                TopMostMessageBox.Show(message + Resources.msgSavedInMerge + txtEmail.Text.Trim(), cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b)
+                    TopMostMessageBox.Show(Resources.FinalMiniDump, cac05a4a59231ccba516dbda3da7603ab);
+            }
+            catch (Exception e)
+            {
+                TopMostMessageBox.Show("Office 365 sign-in failed: " + e.GetBaseException().Message, cac05a4a59231ccba516dbda3da7603ab);
+            }
         }
 
         #endregion

@@ -228,7 +228,8 @@ namespace PSTRepairWizard
                             lines.Add("");
                             if (kind == 5)
                                 PSTRepairItemWriter.WritePdf(PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".pdf"), lines);
-                            folderLines.AddRange(lines);
+                            else
+                                folderLines.AddRange(lines);
                         }
                         else if (kind == 2 || kind == 3)
                             ConvertEmailItems(email, PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".msg"));
@@ -377,7 +378,6 @@ namespace PSTRepairWizard
             else
             {
                 DisplayStatus("Reading " + path + "\r\n");
-                objFormController._CloseFileHandles();
                 tree = objFormController._AddPSTFile(path);
                 if (tree == null)
                 {

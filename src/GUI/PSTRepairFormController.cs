@@ -21,11 +21,12 @@ namespace PSTRepairWizard.GUI
         public List<PSTRepairFileEntry> _FilesList = new List<PSTRepairFileEntry>();
 
         /// <summary>
-        /// Scans a new file, builds its tree and makes it the current file. Returns null when the
-        /// file is not a PST.
+        /// Closes the current file, then scans a new file, builds its tree and makes it the current
+        /// file. Returns null when the file is not a PST.
         /// </summary>
         public PSTRepairCustomTreeNode _AddPSTFile(string location)
         {
+            _CloseFileHandles();
             PSTRepairReader reader = new PSTRepairReader();
             if (!reader.ReadFile(location))
                 return null;
@@ -33,7 +34,6 @@ namespace PSTRepairWizard.GUI
             string index = _FilesList.Count.ToString();
             _FilesList.Add(new PSTRepairFileEntry { location = location, reader = reader });
             StorageFile.SaveRecord(ref reader, index);
-            _CloseFileHandles();
             return _GetPSTItemsFromFile(index);
         }
 

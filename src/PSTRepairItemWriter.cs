@@ -64,21 +64,24 @@ namespace PSTRepairWizard
         }
 
         /// <summary>
-        /// The lines on A4 pages, long lines wrapped at word ends.
+        /// The lines on A4 pages, long lines wrapped at word ends where the text, measured in
+        /// the font that draws it, reaches the right margin; a word longer than a line is
+        /// broken at the margin.
         /// </summary>
         public static void WritePdf(string path, IEnumerable<string> lines)
         {
             PdfDocument document = new PdfDocument();
             XFont font = new XFont("Arial", 10, XFontStyle.Regular, new XPdfFontOptions(PdfFontEncoding.Unicode));
-            PdfPage page = null;
-            XGraphics graphics = null;
-            double y = 0;
-            foreach (string line in lines.SelectMany(l => Regex.Matches(l.Replace('\t', ' '), ".{1,95}(\\s|$)|\\S+").Cast<Match>().Select(m => m.Value).DefaultIfEmpty("")))
+            PdfPage page = document.AddPage();
+            XGraphics graphics = XGraphics.FromPdfPage(page);
+            double width = page.Width.Point - 100;
+            Func<string, bool> fits = text => graphics.MeasureString(text, font).Width <= width;
+            double y = 50;
+            foreach (string line in lines.SelectMany(l => Wrap(l.Replace('\t', ' '), fits)))
             {
-                if (graphics == null || y > page.Height.Point - 50)
+                if (y > page.Height.Point - 50)
                 {
-                    if (graphics != null)
-                        graphics.Dispose();
+                    graphics.Dispose();
                     page = document.AddPage();
                     graphics = XGraphics.FromPdfPage(page);
                     y = 50;
@@ -86,11 +89,32 @@ namespace PSTRepairWizard
                 graphics.DrawString(line, font, XBrushes.Black, 50, y);
                 y += 14;
             }
-            if (graphics == null)
-                document.AddPage();
-            else
-                graphics.Dispose();
+            graphics.Dispose();
             document.Save(path);
+        }
+
+        private static IEnumerable<string> Wrap(string line, Func<string, bool> fits)
+        {
+            string current = "";
+            foreach (Match word in Regex.Matches(line, "\\s*\\S+"))
+            {
+                string next = current + word.Value;
+                if (current.Length > 0 && !fits(next) && fits(word.Value.TrimStart()))
+                {
+                    yield return current;
+                    next = word.Value.TrimStart();
+                }
+                while (!fits(next))
+                {
+                    int length = 1;
+                    while (fits(next.Substring(0, length + 1)))
+                        length++;
+                    yield return next.Substring(0, length);
+                    next = next.Substring(length);
+                }
+                current = next;
+            }
+            yield return current;
         }
 
         /// <summary>

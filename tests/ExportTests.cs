@@ -41,6 +41,8 @@ namespace PSTRepairWizard.Tests
             string text = PdfText(Path.Combine(mlokay, "TW-Commercial Group/TW-Commercial Group.pdf"));
             Assert.Equal(14, System.Text.RegularExpressions.Regex.Matches(text, @"Date: \d{4}-\d\d-\d\dT").Count);
             Assert.Contains("Subject: New OBA's", text);
+            string[] words = text.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
+            Assert.All("Cc: jacammarano@pplweb.com <jacammarano@pplweb.com>; baveety@pplweb.com <baveety@pplweb.com>".Split(' '), word => Assert.Contains(word, words));
             Assert.False(Directory.Exists(Path.Combine(mlokay, "Systems")));
             Assert.Equal(4, Directory.GetFiles(output, "*.pdf", SearchOption.AllDirectories).Length);
         }

@@ -158,8 +158,8 @@ namespace PSTRepairWizard
                 var accounts = pca.GetAccountsAsync().Result;
                 // The silent request relies on an account already cached by the application.
                 // Forcing a refresh skips the token cache so each connection gets a new access
-                // token. Blocking on Result waits on the calling thread. Any failure here is
-                // swallowed, which leaves the old client disposed.
+                // token. Blocking on Result waits on the calling thread. A failure here goes to the
+                // caller, which reports it and starts no export with the old client disposed.
                 var result = pca.AcquireTokenSilent(scopes, accounts.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().Result;
                 var token = result.AccessToken;
 
@@ -177,7 +177,10 @@ namespace PSTRepairWizard
                 // Mailbox info supplies the RootUri that new folders are created under.
                 _MailboxInfo = Client.GetMailboxInfo(txtEmail.Text);
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                throw;
+            }
         }
 
         #endregion
@@ -220,7 +223,7 @@ namespace PSTRepairWizard
                     int lastBackSlashIndex = SearchTerm.LastIndexOf(@"\");
                     if (lastBackSlashIndex != -1)
                     {
-                        parentFolderName = SearchTerm.Substring(lastBackSlashIndex + 12);
+                        parentFolderName = SearchTerm.Substring(lastBackSlashIndex + 1);
                     }
                     else
                     {
@@ -251,10 +254,14 @@ namespace PSTRepairWizard
                 }
                 catch (System.Exception ex)
                 {
+                    LogWrite("Folder " + SearchTerm + " was not made in the mailbox: " + ex.Message);
+                    c1e96ba495f65c06f7b5424155dc8d62b = true;
                 }
             }
             catch (Exception ex)
             {
+                LogWrite("Folder " + SearchTerm + " was not made in the mailbox: " + ex.Message);
+                c1e96ba495f65c06f7b5424155dc8d62b = true;
             }
         }
         #endregion

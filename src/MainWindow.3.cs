@@ -11,9 +11,10 @@ namespace PSTRepairWizard
         #region Menu Item Multiple MBOX events
         /// <summary>
         /// Exports each selected source in srcMboxFiles in list order with export kind 2, then
-        /// reports the result once and opens the output root. A source that throws is skipped by
-        /// the inner catch and the loop goes on with the next one. An error in the reporting part
-        /// is swallowed by the outer catch, so no message is shown.
+        /// reports the result once and opens the output root. A source that throws is logged and
+        /// skipped by the inner catch, which sets the flag for the closing note, and the loop goes
+        /// on with the next one. An error in the reporting part is swallowed by the outer catch, so
+        /// no message is shown.
         /// </summary>
         private void OnClickExportFolderStructure_MO()
         {
@@ -62,8 +63,10 @@ namespace PSTRepairWizard
                         // passed twice, in the sixth and last positions.
                         ReadFolderStructureAdvance(2, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch 
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage;
@@ -142,8 +145,10 @@ namespace PSTRepairWizard
                         }
                         ReadFolderStructureAdvance(1, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch 
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 // Stopped and completed runs both append the same output path to the message.
@@ -207,8 +212,10 @@ namespace PSTRepairWizard
                         }
                         ReadFolderStructureAdvance(5, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch 
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage1;
@@ -274,8 +281,10 @@ namespace PSTRepairWizard
                         }
                         ReadFolderStructureAdvance(6, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch 
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage1;
@@ -338,8 +347,10 @@ namespace PSTRepairWizard
                         }
                         ReadFolderStructureAdvance(7, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage1;
@@ -403,8 +414,10 @@ namespace PSTRepairWizard
 
                         ReadFolderStructureAdvance(8, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch 
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage1;
@@ -465,8 +478,10 @@ namespace PSTRepairWizard
 
                         ReadFolderStructureAdvance(4, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage1;
@@ -578,8 +593,10 @@ namespace PSTRepairWizard
                         }
                         catch {}
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage1;
@@ -643,8 +660,10 @@ namespace PSTRepairWizard
 
                         ReadFolderStructureAdvance(3, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
                     }
                 }
                 string strMessage1;

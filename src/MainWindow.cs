@@ -65,8 +65,8 @@ namespace PSTRepairWizard
 					    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(cee63f88b698275334680955e297d0abe);
 					}
 				}
-				// Each source has its own catch, so a failing source is skipped and the remaining
-				// sources are still processed.
+				// Each source has its own catch, so a failing source is logged and skipped, and the
+				// remaining sources are still processed.
 				for (int i=0;i< srcMboxFiles.Count;i++)
 				{
 					try
@@ -131,14 +131,14 @@ namespace PSTRepairWizard
 										psrPath=psrPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 										//To avoid the file overwrite
 										int fileCount = 0;
+										string sourceName=filepath;
 										while (fileCount < 100)
 										{
 											psrPath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Substring(0,cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Length-4);
-											// The suffix is appended to filepath itself, so it
-											// accumulates across attempts: "a" becomes "a_0", then
-											// "a_0_1", and so on. The same accumulated name is
+											// Each attempt puts its own counter after the source
+											// name: "a_0", then "a_1", and so on. The name found is
 											// later used for the display name.
-											filepath=filepath+PSTRepairCommonFunctions.UNDERSCORE + fileCount.ToString();
+											filepath=sourceName+PSTRepairCommonFunctions.UNDERSCORE + fileCount.ToString();
 											psrPath=psrPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 							        		if (!System.IO.File.Exists(psrPath))
 							            		break;
@@ -174,7 +174,11 @@ namespace PSTRepairWizard
 
                        ReadFolderStructureAdvance(0,c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree,null,folderInfo_write,"",srcMboxFiles[i].ToString(),"",null,srcMboxFiles[i].ToString());
 						}	
-						catch{}
+						catch(Exception ex)
+						{
+							LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+							c1e96ba495f65c06f7b5424155dc8d62b = true;
+						}
 						
 			}
 				// The final store is disposed before the message is shown and Explorer is opened.
@@ -196,10 +200,9 @@ namespace PSTRepairWizard
 				{
 					if(c324894aee087235d1d04a34ce0226911.Checked || c85181dc429161c843b5448a1019b79d3.Checked)
 					{
-						// Removes the four-character extension from the chosen output file name,
-						// so the reported path is the folder named after it.
-						pstDirectory = pstDirectory.Substring(0, pstDirectory.Length - 4);
-						pstDirectory+=PSTRepairCommonFunctions.FOLDER_SEPERATOR;
+						// The files are written beside the chosen output file, so the reported path
+						// is the folder that holds it, up to and including the last separator.
+						pstDirectory = pstDirectory.Substring(0, pstDirectory.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 					}
 				}
 				msg += "\nFolder Path: " + pstDirectory;
@@ -368,7 +371,10 @@ namespace PSTRepairWizard
 				catch{}
 				}
 			}
-			catch{}
+			catch{
+				// A store that can't be measured or made leaves the item unsaved; the caller logs it.
+				throw;
+			}
 		}
 				
 		private string CorrectHtmlBodyCharacters(string a_Body)

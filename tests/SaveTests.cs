@@ -87,6 +87,32 @@ namespace PSTRepairWizard.Tests
                 TestSupport.Field<Aspose.Email.Storage.Pst.PersonalStorage>(window, "c88a0014db3eefe8d78fe6d369ad43299").Dispose();
 
                 Assert.Equal("next", TestSupport.MsgSubject(TestSupport.PstEntries(Path.Combine(folder, "out_1.pst"))["unicode-one-email/Top of Outlook data file/Sample1/0001.msg"]));
+
+                // A next file that can't be made leaves the item to the caller, which logs it.
+                TestSupport.SetField(window, "c4944f96cd48b77f2a70027f2dfcbbb7c", full);
+                Directory.CreateDirectory(Path.Combine(folder, "out_2.pst"));
+                Assert.Throws<System.UnauthorizedAccessException>(() => TestSupport.Call(window, "CheckPstSize", arguments));
+            }
+        }
+
+        [Fact]
+        public void SourceThatCanNotBeSavedIsReportedAfterTheSave()
+        {
+            string pstFirst = TestSupport.NewFolder(), foldersFirst = TestSupport.NewFolder();
+            using (MainWindow window = TestSupport.LoadWindow("unicode-one-email.pst"))
+            {
+                // A PST save leaves a file where the folder structure wants the source's folder.
+                TestSupport.SetDestination(window, pstFirst, perSource: true, toFolder: true);
+                TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "RunSave", 0));
+                List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "RunSave", 2));
+                Assert.Equal(Resources.FinalMiniDump, messages.Last());
+                Assert.Contains("unicode-one-email.pst was not saved: ", File.ReadAllText(Path.Combine(pstFirst, "PSTRepairWizard.log")));
+
+                // The folder structure leaves a folder where the PST save wants its file.
+                TestSupport.SetDestination(window, foldersFirst, perSource: true, toFolder: true);
+                TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "RunSave", 2));
+                messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "RunSave", 0));
+                Assert.Equal(PSTRepairCommonFunctions.MsgRepairCompleteOpennedFolder, messages.Last());
             }
         }
 

@@ -32,6 +32,7 @@ namespace PSTRepairWizard.Tests
 
                 PSTRepairCustomTreeNode enron = Scan(window, "unicode-enron-71-emails.pst");
                 Assert.Equal(PSTRepairType.SixtyFour, PSTRepairReader.PstType);
+                int enronBlocks = TestSupport.Field<PSTRepairFormController>(window, "objFormController")._PstObj.PstTableBlocks.Count;
                 List<TreeNode> nodes = All(enron).ToList();
                 Assert.All(nodes, n => Assert.True(n.Checked));
                 Assert.Contains(nodes, n => n.Text == "TW-Commercial Group : 14 Items");
@@ -45,6 +46,11 @@ namespace PSTRepairWizard.Tests
                 Assert.Same(ansi, Scan(window, "ansi-one-email.pst"));
                 Assert.Equal(PSTRepairType.ThirtyTwo, PSTRepairReader.PstType);
                 Assert.Equal(3, TestSupport.Field<List<string>>(window, "srcMboxFiles").Count);
+
+                // A file added after an earlier one was brought back leaves the other files' blocks whole.
+                Scan(window, "unicode-one-email.pst");
+                Scan(window, "unicode-enron-71-emails.pst");
+                Assert.Equal(enronBlocks, TestSupport.Field<PSTRepairFormController>(window, "objFormController")._PstObj.PstTableBlocks.Count);
             }
         }
 

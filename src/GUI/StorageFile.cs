@@ -204,7 +204,8 @@ namespace PSTRepairWizard.GUI
                 int tempPointer;
 
                 Entry newEntry = new Entry();
-                // The start offset is the current length of the stream.
+                // The record goes at the end of the stream, wherever the last ReadRecord left the
+                // position.
                 newEntry.fileStartPosition = VRAMStream.Length;
 
                 List<long> ntableKeys = new List<long>(pstObj.PstTableBlocks.Keys);
@@ -270,6 +271,7 @@ namespace PSTRepairWizard.GUI
                 // The index entry is added before the write. A duplicate index throws here, so
                 // nothing is written and pstObj keeps its dictionaries.
                 myIndexDic.Add(index, newEntry);
+                VRAMStream.Position = newEntry.fileStartPosition;
                 VRAMStream.Write(tempArr, 0, tempArr.Length);
 
                 VRAMStream.Flush();

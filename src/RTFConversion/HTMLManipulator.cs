@@ -29,11 +29,12 @@ namespace PSTRepairWizard.RTFConversion
 
         /// <summary>
         /// When "HYPERLINK" starts at currentIndex, it blanks the keyword and everything through
-        /// the second double quote after it. currentIndex is left just past that quote.
+        /// the second double quote after it, or to the end of the array. currentIndex is left just
+        /// past the last character blanked.
         /// </summary>
         private void RemoveHTMLKeyword()
         {
-            if (localRTF[currentIndex] == 'H' && localRTF[currentIndex + 1] == 'Y' && localRTF[currentIndex + 2] == 'P' && localRTF[currentIndex + 3] == 'E' && localRTF[currentIndex + 4] == 'R' && localRTF[currentIndex + 5] == 'L' && localRTF[currentIndex + 6] == 'I' && localRTF[currentIndex + 7] == 'N' && localRTF[currentIndex + 8] == 'K')
+            if (currentIndex + 8 < localRTF.Length && localRTF[currentIndex] == 'H' && localRTF[currentIndex + 1] == 'Y' && localRTF[currentIndex + 2] == 'P' && localRTF[currentIndex + 3] == 'E' && localRTF[currentIndex + 4] == 'R' && localRTF[currentIndex + 5] == 'L' && localRTF[currentIndex + 6] == 'I' && localRTF[currentIndex + 7] == 'N' && localRTF[currentIndex + 8] == 'K')
             {
                 localRTF[currentIndex] = '~';
                 localRTF[currentIndex + 1] = '~';
@@ -46,7 +47,7 @@ namespace PSTRepairWizard.RTFConversion
                 localRTF[currentIndex + 8] = '~';
                 int countDoubleQuotes = 0;
 
-                while (countDoubleQuotes < 2)
+                while (countDoubleQuotes < 2 && currentIndex < localRTF.Length)
                 {
                     if (localRTF[currentIndex] == (char)34)
                     {
@@ -148,7 +149,7 @@ namespace PSTRepairWizard.RTFConversion
             while (currentIndex < localRTF.Length)
             {
                 RemoveHTMLKeyword();
-                if (IsHTMLChar() == false)
+                if (currentIndex < localRTF.Length && IsHTMLChar() == false)
                 {
                     if (RemoveNonHTMLBracket() == false)
                     {

@@ -1,808 +1,486 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System.Drawing;
 using System.IO;
-using System.Runtime.CompilerServices;
-using System.Security.Cryptography.X509Certificates;
+using System.Net;
+using System.Threading;
 using System.Windows.Forms;
-using Aspose.Email;
-using Aspose.Email.Storage.Pst;
+using Aspose.Email.Clients.Exchange;
 using Aspose.Email.Mapi;
-using Microsoft.Win32;
-using CheckBox = System.Windows.Forms.CheckBox;
-using DialogResult = System.Windows.Forms.DialogResult;
-using Form = System.Windows.Forms.Form;
-using Label = System.Windows.Forms.Label;
-using Menu = System.Windows.Forms.Menu;
-using MessageBox = System.Windows.Forms.MessageBox;
-using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
-using TextBox = System.Windows.Forms.TextBox;
+using Aspose.Email.Storage.Pst;
+using FolderSelect;
+using Microsoft.Identity.Client;
+using PSTRepairWizard.GUI;
 
 namespace PSTRepairWizard
 {
-	public partial class MainWindow : Form
-	{
-		void getParameters()
-		{
-			try
-			{
-				// When the box is unchecked, every source is written into one shared store created
-				// here. When it is checked, a separate store is created per source inside the loop
-				// below.
-				if(!c324894aee087235d1d04a34ce0226911.Checked){
-					c914b4fa623854825d0a4b78a69dfffbc=cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
-					string filepath=string.Empty;
-					if(c9352357ed6b8e8840e8d156b8ea78f06.Checked){
-						int ind=srcMboxFiles[0].ToString().LastIndexOf('\\');
-						if(ind != -1)
-						{
-							filepath=srcMboxFiles[0].ToString().Substring(ind+1);
-							// Strips the last four characters, taken as the extension, from the
-							// source file name. A name shorter than four characters throws, and
-							// the outer catch then ends the whole run.
-							filepath=filepath.Substring(0,filepath.Length-4);
-						}
-						if(!System.IO.Directory.Exists(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()))
-						{
-							DirectoryInfo info=Directory.CreateDirectory(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim());
-						}
-						// c4944f96cd48b77f2a70027f2dfcbbb7c (the file whose size is checked) and
-						// cee63f88b698275334680955e297d0abe (the display-name base) must be set
-						// before any item is written, because CheckPstSize reads both.
-						c914b4fa623854825d0a4b78a69dfffbc=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-						c3694e7237c16ebb17f3724268545ea8b.FileName=filepath +PSTRepairCommonFunctions.FOLDER_EXTENSION;
-						c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-						cee63f88b698275334680955e297d0abe=c3694e7237c16ebb17f3724268545ea8b.FileName;
-						
-						c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(c914b4fa623854825d0a4b78a69dfffbc,FileFormatVersion.Unicode);
-					    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(cee63f88b698275334680955e297d0abe);
-					}
-					else
-					{
-						c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-						cee63f88b698275334680955e297d0abe=c3694e7237c16ebb17f3724268545ea8b.FileName;
-						c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim(),FileFormatVersion.Unicode);
-					    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(cee63f88b698275334680955e297d0abe);
-					}
-				}
-				// Each source has its own catch, so a failing source is logged and skipped, and the
-				// remaining sources are still processed.
-				for (int i=0;i< srcMboxFiles.Count;i++)
-				{
-					try
-						{	
-							LogWrite(srcMboxFiles[i].ToString());
-							srcMBoxFileIndex(srcMboxFiles[i].ToString());
+    public partial class MainWindow : Form
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+            _MainWindowForm = this;
+            objFormController = new PSTRepairFormController();
+            c56037dc7ba2a2963a5a0441281125807 = objFormController;
+            cmbFormat.SelectedIndex = 0;
+            cmbSplitSize.SelectedIndex = 0;
+            btnStop.Enabled = false;
+            // One plain glyph per tree icon index the tree builder gives.
+            Color[] iconColors = { Color.Gray, Color.Gray, Color.Red, Color.Green, Color.Gold, Color.Orange, Color.Goldenrod, Color.Gray,
+                Color.SteelBlue, Color.Gray, Color.Gray, Color.Gray, Color.Gray, Color.Purple, Color.Gray, Color.Gray, Color.Gray, Color.Brown, Color.Teal };
+            foreach (Color color in iconColors)
+            {
+                Bitmap icon = new Bitmap(16, 16);
+                using (Graphics graphics = Graphics.FromImage(icon))
+                using (Brush brush = new SolidBrush(color))
+                {
+                    graphics.FillRectangle(brush, 1, 3, 14, 10);
+                }
+                imgFolders.Images.Add(icon);
+            }
+            StorageFile.InitializeVramWriting();
+            pca = PublicClientApplicationBuilder.Create("PSTRepairWizard").Build();
+        }
 
-								// The flag is checked before each source. Once it is set, the
-								// remaining sources are not started.
-								if(ce0bfb3c1087887e5f6d525b2ea917deb)
-								{
-									break;
-								}
-								string filepath=string.Empty;
-								
-								int ind=srcMboxFiles[i].ToString().LastIndexOf('\\');
-								if(ind !=-1)
-								{
-									filepath=srcMboxFiles[i].ToString().Substring(ind+1);
-									filepath=filepath.Substring(0,filepath.Length-4);
-								}
-								FolderInfo folderInfo_write=null;
-								if (c324894aee087235d1d04a34ce0226911.Checked)
-								{
-									// The store from the previous source is disposed before a new
-									// one is created for this source.
-									if(c88a0014db3eefe8d78fe6d369ad43299 !=null)
-									c88a0014db3eefe8d78fe6d369ad43299.Dispose();
-									string psrFilePath=string.Empty;
-									if(c9352357ed6b8e8840e8d156b8ea78f06.Checked)
-									{
-										if(!System.IO.Directory.Exists(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()))
-										{
-											DirectoryInfo info=Directory.CreateDirectory(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim());
-									    }
-										psrFilePath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-										//To avoid the file overwrite
-										if (System.IO.File.Exists(psrFilePath))
-						    			{
-											int fileCount = 1;
-											// Tries suffixes 1 to 99 until a free name is found.
-											// If all of them are taken, the path stays at suffix
-											// 99.
-											while (fileCount < 100)
-											{
-												psrFilePath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.UNDERSCORE+fileCount.ToString()+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-								        		if (!System.IO.File.Exists(psrFilePath))
-								            		break;
-											    fileCount++;
-											}
-						    			}
-										string filename=filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-										c914b4fa623854825d0a4b78a69dfffbc=psrFilePath;
-										c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-										cee63f88b698275334680955e297d0abe=filename;		    
-										c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrFilePath.Trim(),FileFormatVersion.Unicode);	
-									    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(filename);
-									}
-									else
-									{
-										string psrPath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Substring(0,cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Length-4);
-										psrPath=psrPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-										//To avoid the file overwrite
-										int fileCount = 0;
-										string sourceName=filepath;
-										while (fileCount < 100)
-										{
-											psrPath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Substring(0,cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Length-4);
-											// Each attempt puts its own counter after the source
-											// name: "a_0", then "a_1", and so on. The name found is
-											// later used for the display name.
-											filepath=sourceName+PSTRepairCommonFunctions.UNDERSCORE + fileCount.ToString();
-											psrPath=psrPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-							        		if (!System.IO.File.Exists(psrPath))
-							            		break;
-										    fileCount++;
-										}
-										string filename=c3694e7237c16ebb17f3724268545ea8b.FileName+PSTRepairCommonFunctions.UNDERSCORE+filepath;
-										c914b4fa623854825d0a4b78a69dfffbc=psrPath;
-										c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-										cee63f88b698275334680955e297d0abe=filename;		    
-										c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrPath.Trim(),FileFormatVersion.Unicode);	
-									    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(filename);
-									}
-									folderInfo_write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder;
-									
-								}else
-								{
-									try{
-										folderInfo_write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder.AddSubFolder(filepath);
-									}catch(Exception ex)
-									{
-										// A subfolder name that cannot be added, for example a
-										// duplicate name in the merged store, is retried with the
-										// source index appended.
-										filepath=filepath+PSTRepairCommonFunctions.UNDERSCORE+i.ToString();
-										folderInfo_write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder.AddSubFolder(filepath);
-									}
-								}
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            objFormController._CloseFileHandles();
+            StorageFile.DeleteFile();
+            base.OnFormClosed(e);
+        }
 
-                       // CheckPstSize reads the current source path from this field to name the
-                       // top-level folder in a split file, so it must be set before reading
-                       // starts.
-                       cba399bdd07311f5c4ec8b43dda2965bf=srcMboxFiles[i].ToString();
+        #region Events
 
-                       ReadFolderStructureAdvance(0,c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree,null,folderInfo_write,"",srcMboxFiles[i].ToString(),"",null,srcMboxFiles[i].ToString());
-						}	
-						catch(Exception ex)
-						{
-							LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-							c1e96ba495f65c06f7b5424155dc8d62b = true;
-						}
-						
-			}
-				// The final store is disposed before the message is shown and Explorer is opened.
-				if(c88a0014db3eefe8d78fe6d369ad43299 != null)
-					c88a0014db3eefe8d78fe6d369ad43299.Dispose();
-				
-				string msg;
-				if (ce0bfb3c1087887e5f6d525b2ea917deb)
-					msg = PSTRepairCommonFunctions.MsgFolderCreated;
-				else
-					msg = PSTRepairCommonFunctions.mboxFolderCreated;
-				
-				string pstDirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
-				if(c9352357ed6b8e8840e8d156b8ea78f06.Checked)
-				{
-						pstDirectory+=PSTRepairCommonFunctions.FOLDER_SEPERATOR;
-				}
-				else
-				{
-					if(c324894aee087235d1d04a34ce0226911.Checked || c85181dc429161c843b5448a1019b79d3.Checked)
-					{
-						// The files are written beside the chosen output file, so the reported path
-						// is the folder that holds it, up to and including the last separator.
-						pstDirectory = pstDirectory.Substring(0, pstDirectory.LastIndexOfAny(new[] { '\\', '/' }) + 1);
-					}
-				}
-				msg += "\nFolder Path: " + pstDirectory;
-				string destinationDirectory=string.Empty;
-				int index=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.LastIndexOf('\\');
-				if(c9352357ed6b8e8840e8d156b8ea78f06.Checked)
-				{
-					destinationDirectory=cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
-				}
-				else
-				{
-				if(index!=-1)
-				{
-					destinationDirectory=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Substring(0);
-					// Keeps everything up to and including the last backslash, so Explorer opens
-					// the folder that contains the output file.
-					destinationDirectory=destinationDirectory.Remove(index+1);
-				}
-				}
-				// Progress UI is unloaded before the modal message boxes appear.
-				UnLoadProcess();
-				DialogResult rslt = TopMostMessageBox.Show(msg, cac05a4a59231ccba516dbda3da7603ab);
-				if (c1e96ba495f65c06f7b5424155dc8d62b){
-					msg=PSTRepairCommonFunctions.MsgRepairCompleteOpennedFolder;
-					TopMostMessageBox.Show(msg, cac05a4a59231ccba516dbda3da7603ab);
-				}
-                
-				if(Directory.Exists(destinationDirectory))
-				{
-					System.Diagnostics.Process.Start("explorer",destinationDirectory);
-				}
-			}
-			catch{
-				// Any failure still unloads the progress UI, but no message is shown.
-				UnLoadProcess();
-			}
-		}
-	
-		
-		/// <summary>
-		/// Before adding one more item in the created PST, checking its size
-		/// </summary>
-		/// <param name="folderInfo_Write"></param>
-		public void CheckPstSize(ref FolderInfo folderInfo_Write,string strTreePath ,string strCurrentFolder,int iImageIndex)
-		{
-			try
-			{
-				// Measures the file currently being written (c4944f96cd48b77f2a70027f2dfcbbb7c),
-				// before the next item is added. That is why every path that creates a store also
-				// updates this field.
-				long fileSize=new System.IO.FileInfo(c4944f96cd48b77f2a70027f2dfcbbb7c).Length;
-			    // Size limit chosen by c6285ec24696a664fbda25cee80197fb8: 0 gives 2 GiB
-			    // (2147483648 = 2^31 bytes), 1 gives 5 GiB, 2 gives 10 GiB and 3 gives 20 GiB. Any
-			    // other value keeps the 2 GiB default set here.
-			    long filesizeCheck=(long)2147483648;
-				if(c6285ec24696a664fbda25cee80197fb8==0)
-				{
-					filesizeCheck=(long)2147483648;
-				}
-				else if (c6285ec24696a664fbda25cee80197fb8==1)
-				{
-					filesizeCheck=(long)5368709120;
-				}
-				else if(c6285ec24696a664fbda25cee80197fb8==2)
-				{
-					filesizeCheck=(long)10737418240;
-				}
-				else if(c6285ec24696a664fbda25cee80197fb8==3)
-				{
-					filesizeCheck=(long)21474836480;
-				}
-				// The check is strictly greater-than, so a file exactly at the limit keeps
-				// receiving items. Only the item after the limit is crossed goes to a new file.
-				if(fileSize>filesizeCheck)
-				{
-					c47ed17f26954ffff3c54a0b6d6d8a5e4=true;
-					c1acfe6be74ff90df4217aeb4a86ee5ab++;
-					// The full store is disposed before its successor is created, so only one
-					// output store is open at a time.
-					c88a0014db3eefe8d78fe6d369ad43299.Dispose();
-					
-					string pstNextFileNamePath = c914b4fa623854825d0a4b78a69dfffbc;
-					// Drops the last four characters, taken as the extension, and appends the
-					// running counter. For example, with base path "D:\out\Inbox" plus a
-					// four-character extension and counter 2, the result is "D:\out\Inbox" +
-					// UNDERSCORE + "2" + FOLDER_EXTENSION. The base always comes from
-					// c914b4fa623854825d0a4b78a69dfffbc, not from the previous split file, so
-					// suffixes do not stack.
-					pstNextFileNamePath=pstNextFileNamePath.Remove(pstNextFileNamePath.Length - 4, 4);
-				    pstNextFileNamePath=pstNextFileNamePath+PSTRepairCommonFunctions.UNDERSCORE + c1acfe6be74ff90df4217aeb4a86ee5ab.ToString() + PSTRepairCommonFunctions.FOLDER_EXTENSION;
-				    
-				    c4944f96cd48b77f2a70027f2dfcbbb7c=pstNextFileNamePath;
-					
-					c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(pstNextFileNamePath, FileFormatVersion.Unicode);
-				    
-				    // The display name follows the same counter as the file name, so split files
-				    // can be told apart inside Outlook.
-				    string pstFileName = cee63f88b698275334680955e297d0abe  + PSTRepairCommonFunctions.UNDERSCORE + c1acfe6be74ff90df4217aeb4a86ee5ab.ToString();
-				    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(pstFileName);
-                       string filepath=string.Empty;
-                       int ind=cba399bdd07311f5c4ec8b43dda2965bf.LastIndexOf('\\');
-                       if(ind !=-1)
-                       {
-                          filepath=cba399bdd07311f5c4ec8b43dda2965bf.Substring(ind+1);
-                          filepath=filepath.Substring(0,filepath.Length-4);
-                       }
-                       try{
-                       		// The new file gets a top-level folder named after the current source
-                       		// file, mirroring what getParameters does for the first file. The
-                       		// folder is remembered in c40f1f0d6b632a0999ae1004a8cd35251.
-                       		folderInfo_Write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder.AddSubFolder(filepath);
-                       		c40f1f0d6b632a0999ae1004a8cd35251=folderInfo_Write;
-                       	}catch(Exception ex)
-                       	{}
-                       	try{
-                       	int index=0;
-                       	string currentfolderpath=strCurrentFolder;
-                       	// Rebuilds the current folder path inside the new file, one
-                       	// backslash-separated segment at a time. For example,
-                       	// "Inbox\Work\Projects" reuses or creates Inbox, then Work, then Projects.
-                       	// Because folderInfo_Write is passed by ref, the caller keeps writing into
-                       	// the rebuilt folder.
-                       	while(true)
-                       	{
-                       	index=currentfolderpath.IndexOf('\\');
-                       	if(index!=-1)
-                       	{
-                       		string path=currentfolderpath.Substring(0,index);
-                       		FolderInfo tempFolder=folderInfo_Write.GetSubFolder(path);
-                       		if(tempFolder==null)
-                       			folderInfo_Write=folderInfo_Write.AddSubFolder(path);
-                       		else
-                       			folderInfo_Write=tempFolder;
-                       		currentfolderpath=currentfolderpath.Remove(0,index+1);
-                       		
-                       	}
-                       	else
-                       	{
-                       		FolderInfo tempFolder=folderInfo_Write.GetSubFolder(currentfolderpath);
-                       		if(tempFolder==null)
-                       		{
-                       			// Only the last segment gets a container class. Image index 3
-                       			// creates a home-page note folder, 2 creates a calendar folder,
-                       			// and anything else creates a plain folder. Segments already
-                       			// present are reused as they are.
-                       			if(iImageIndex==3)
-                       			{
-                       				FolderInfo tempFolder1 = folderInfo_Write.AddSubFolder(currentfolderpath,"IPF.Note.OutlookHomepage");
-                       				folderInfo_Write=tempFolder1;
-                       			}
-                       			else if(iImageIndex==2)
-                       			{
-                       				FolderInfo tempFolder1 = folderInfo_Write.AddSubFolder(currentfolderpath,"IPF.Appointment");
-                       				folderInfo_Write=tempFolder1;
-                       			}
-                       			else
-                       			{
-                       				FolderInfo tempFolder1=folderInfo_Write.AddSubFolder(currentfolderpath);
-                       				folderInfo_Write=tempFolder1;
-                       			}
-                       		}else folderInfo_Write=tempFolder;
-                       		break;
-                       	}
-                       	}
-				}
-				catch{}
-				}
-			}
-			catch{
-				// A store that can't be measured or made leaves the item unsaved; the caller logs it.
-				throw;
-			}
-		}
-				
-		private string CorrectHtmlBodyCharacters(string a_Body)
-		{
-			// Returns the body unchanged; every body source is routed through here.
-			return a_Body;
-		}
-				private void ConvertEmailItems(PSTRepairEmailItemsReader a_Email,string destPSTPath)
-		{
-			MailMessage mailMsg=new MailMessage();
-			try {
-				// Every field is copied in its own try block, so an unreadable field is dropped
-				// while the rest of the message is kept.
-				try
-				{
-					mailMsg.Bcc = a_Email.GetBCC();
-				}
-				catch{}
-				try
-				{
-					mailMsg.CC = a_Email.GetCC();
-				}
-				catch{}
-				try
-				{
-					string bodyText = CorrectHtmlBodyCharacters(a_Email.GetHTMLBody());
-					// Body precedence: an HTML body, paired with the text body, comes first. If
-					// there is none, RTF content is placed in HtmlBody. Plain text is used only
-					// when both are empty.
-					if (!string.IsNullOrEmpty(bodyText) && bodyText.Length > 0)
-					{
-						mailMsg.HtmlBody=bodyText;
-						mailMsg.Body = a_Email.GetTextBody();
-					}
-					else if (string.IsNullOrEmpty(bodyText))
-					{
-						bodyText = CorrectHtmlBodyCharacters(a_Email.GetRTFBody());
-						if (bodyText != null && bodyText.Length > 0)
-						{
-							mailMsg.HtmlBody = bodyText;
-						}
-					}
-    				if (string.IsNullOrEmpty(bodyText))
-					{
-						bodyText = CorrectHtmlBodyCharacters(a_Email.GetTextBody());
-						if (bodyText != null)
-						{
-							bodyText = bodyText.Trim();
-							// The text body is trimmed and each "ÿ" is replaced with a space
-							// before it is stored.
-							bodyText = bodyText.Replace("ÿ", " ");
-							mailMsg.Body = bodyText;
-						}
-					}
-				}
-				catch{}
-				try
-				{
-					mailMsg.From = a_Email.GetFrom();
-				}
-				catch{}
-				try
-				{
-					mailMsg.Subject = a_Email.GetEmailSubject();
-				}
-				catch{}
-				try
-				{
-					mailMsg.To = a_Email.GetTo();
-				}
-				catch{}
-				
-				try
-				{
-					List<PSTRepairEmailAttachments> attachmentsList=  a_Email.GetAttachments();
-					for(int i=0;i<attachmentsList.Count;i++)
-					{
-						PSTRepairEmailAttachments attach=attachmentsList[i];
-						// Each attachment is written to a temporary file, attached from that path,
-						// and the temporary file is deleted afterwards whether or not attaching
-						// succeeded.
-						TemporaryFiles tempFlies=new TemporaryFiles();
-						String tmpFilename = tempFlies.CreateTemporaryFile(attach.GetAttachmentData(),attach.GetAttachmentFileName());
-						
-						try {
-							if(File.Exists(tmpFilename))
-								mailMsg.Attachments.Add(new Aspose.Email.Attachment(tmpFilename));
-						}
-						catch{}
-						try
-						{
-							tempFlies.DeleteTemporaryFile(tmpFilename);
-						}
-						catch{}
-					}
-   				}
-				catch{}				
-				try
-				{
-					string strDeliveryDate=a_Email.GetSentTime();
-					// The sent time is parsed with the current culture. If parsing fails, the
-					// message keeps its default date.
-					mailMsg.Date=Convert.ToDateTime(strDeliveryDate);
-				}
-				catch{}
-				
-				try
-				{
-				MapiMessage msgMapi=MapiMessage.FromMailMessage((Aspose.Email.MailMessage)mailMsg, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
-                // Every converted message is saved as already read.
-                msgMapi.SetMessageFlags ( MapiMessageFlags.MsgFlagRead  ) ;
-				msgMapi.Save(destPSTPath);
-				}
-				catch{}
+        private void btnAddFiles_Click(object sender, EventArgs e)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Multiselect = true;
+                dialog.Filter = "PST files (*.pst)|*.pst|All files (*.*)|*.*";
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                    return;
+                foreach (string fileName in dialog.FileNames)
+                    srcMBoxFileIndex(ToWindowsPath(fileName));
+            }
+        }
 
-			}
-			catch{}
-		}
-		
-		private MapiContact ConvertContactItems(PSTRepairContactReader pstContactItems)
-		{
-				
-			// Each contact property is copied in its own try block, so one missing or failing
-			// field does not lose the contact.
-			MapiContact contactItems=new MapiContact();
-			try
-			{
-				contactItems.ProfessionalInfo.Assistant = pstContactItems.AssistantName;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.AssistantTelephoneNumber = pstContactItems.AssistantTelephoneNumber;
-			}
-			catch{}
-			try
-			{
-				contactItems.Telephones.Business2TelephoneNumber = pstContactItems.Business2TelephoneNumber;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.WorkAddress.Address = pstContactItems.BusinessAddress;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.WorkAddress.Country = pstContactItems.BusinessAddressCountry;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.WorkAddress.PostalCode = pstContactItems.BusinessAddressPostalCode;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.WorkAddress.PostOfficeBox = pstContactItems.BusinessAddressPostOfficeBox;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.WorkAddress.StateOrProvince = pstContactItems.BusinessAddressState;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.WorkAddress.Street = pstContactItems.BusinessAddressStreet;
-			}
-			catch {}
-			try
-			{
-				contactItems.ElectronicAddresses.BusinessFax.FaxNumber = pstContactItems.BusinessFaxNumber;
-			}
-		    catch {}
-			try
-			{
-				contactItems.PersonalInfo.BusinessHomePage = pstContactItems.BusinessHomePage;
-			}
-			catch{}
-			try
-			{
-				contactItems.Telephones.BusinessTelephoneNumber = pstContactItems.BusinessTelephoneNumber;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.CallbackTelephoneNumber = pstContactItems.CallbackTelephoneNumber;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.CarTelephoneNumber = pstContactItems.CarTelephoneNumber;
-			}
-			catch {}
-			try
-			{
-			    // Writing index 0 throws if the collection is empty, and that field is then
-			    // skipped.
-			    contactItems.PersonalInfo.Children [0] = pstContactItems.Children;
-			}
-			catch {}
-			try
-			{
-				contactItems.Companies [0] = pstContactItems.Companies;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.CompanyMainTelephoneNumber = pstContactItems.CompanyMainTelephoneNumber;
-			}
-			catch {}
-			try
-			{
-					contactItems.ProfessionalInfo.CompanyName = pstContactItems.CompanyName;
-			}
-			catch {}
-			try
-			{
-				contactItems.ProfessionalInfo.DepartmentName = pstContactItems.Department;
-			}
-			catch {}
-			try
-			{
-					contactItems.ElectronicAddresses.Email1 = pstContactItems.Email1Address;
-			}
-			catch {}
-			try
-			{
-				contactItems.ElectronicAddresses.Email2 = pstContactItems.Email2Address;
-			}
-			catch {}
-			try
-			{
-				contactItems.ElectronicAddresses.Email3 = pstContactItems.Email3Address;
-			}
-			catch {}
-			try
-			{
-				contactItems.NameInfo.GivenName = pstContactItems.FirstName;
-			}
-			catch {}
-			try
-			{
-				contactItems.NameInfo.DisplayName = pstContactItems.FullName;
-			}
-			catch {}
-			try
-			{
-				contactItems.PersonalInfo.Hobbies = pstContactItems.Hobby;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.Home2TelephoneNumber = pstContactItems.Home2TelephoneNumber;
-			}
-			catch {}
-			try
-			{
-					contactItems.PhysicalAddresses.HomeAddress.Address = pstContactItems.HomeAddress;
-			}
-			catch {}
-			try
-			{
-			contactItems.PhysicalAddresses.HomeAddress.City = pstContactItems.HomeAddressCity;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.HomeAddress.Country = pstContactItems.HomeAddressCountry;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.HomeAddress.PostalCode = pstContactItems.HomeAddressPostalCode;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.HomeAddress.PostOfficeBox = pstContactItems.HomeAddressPostOfficeBox;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.HomeAddress.StateOrProvince = pstContactItems.HomeAddressState;
-			}
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.HomeAddress.Street = pstContactItems.HomeAddressStreet;
-			}
-			catch {}
-			try
-			{
-				contactItems.ElectronicAddresses.HomeFax = pstContactItems.HomeFaxNumber;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.HomeTelephoneNumber = pstContactItems.HomeTelephoneNumber;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.IsdnNumber = pstContactItems.ISDNNumber;
-			}
-			catch {}
-			try
-			{
-			contactItems.ProfessionalInfo.Title = pstContactItems.JobTitle;
-			}
-			catch {}
-			try
-			{
-			contactItems.NameInfo.Surname = pstContactItems.LastName;
-			}
-			catch {}
-			try
-			{
-			contactItems.ProfessionalInfo.ManagerName = pstContactItems.ManagerName;
-			}
-			catch {}
-			try
-			{
-			contactItems.NameInfo.MiddleName = pstContactItems.MiddleName;
-			}
-			catch {}
-			try
-			{
-			contactItems.Telephones.MobileTelephoneNumber = pstContactItems.MobileTelephoneNumber;
-			}
-			catch {}
-			try
-			{
-			contactItems.NameInfo.Nickname = pstContactItems.NickName;
-			}
-			catch {}
-			try
-			{
-				contactItems.ProfessionalInfo.OfficeLocation = pstContactItems.OfficeLocation;
-		    }
-			catch {}
-			try
-			{
-				contactItems.PhysicalAddresses.OtherAddress.Address = pstContactItems.OtherAddress;
-			}
-			catch{}
-			try
-			{
-				contactItems.PhysicalAddresses.OtherAddress.City = pstContactItems.OtherAddressCity;
-			}
-			catch{}
-			try
-			{
-				contactItems.PhysicalAddresses.OtherAddress.Country = pstContactItems.OtherAddressCountry;
-			}
-			catch{}
-			try
-			{
-				contactItems.PhysicalAddresses.OtherAddress.PostalCode = pstContactItems.OtherAddressPostalCode;
-			}
-			catch{}
-			try
-			{
-				contactItems.PhysicalAddresses.OtherAddress.PostOfficeBox = pstContactItems.OtherAddressPostOfficeBox;
-			}
-			catch{}
-			try
-			{
-				contactItems.PhysicalAddresses.OtherAddress.StateOrProvince = pstContactItems.OtherAddressState;
-			}
-			catch{}		
-			try
-			{
-				contactItems.PhysicalAddresses.OtherAddress.Street = pstContactItems.OtherAddressStreet;
-			}
-			catch{}
-			try
-			{
-				contactItems.Telephones.OtherTelephoneNumber = pstContactItems.OtherTelephoneNumber;
-			}
-			catch{}
-			try
-			{
-				contactItems.Telephones.PagerTelephoneNumber = pstContactItems.PagerNumber;
-			}
-			catch{}
-			try
-			{
-				contactItems.PersonalInfo.PersonalHomePage = pstContactItems.PersonalHomePage;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.PrimaryTelephoneNumber=pstContactItems.PrimaryTelephoneNumber;
-			}
-			catch{}
-			try
-			{
-				contactItems.ProfessionalInfo.Profession = pstContactItems.Profession;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.RadioTelephoneNumber = pstContactItems.RadioTelephoneNumber;
-			}
-			catch {}
-			try
-			{
-				contactItems.PersonalInfo.SpouseName = pstContactItems.Spouse;
-			}
-			catch {}
-			try
-			{
-				contactItems.Subject = pstContactItems.Subject;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.TelexNumber = pstContactItems.TelexNumber;
-			}
-			catch {}
-			try
-			{
-				contactItems.Telephones.TtyTddPhoneNumber = pstContactItems.TTYTDDTelephoneNumber;
-			}
-			catch {}
-			return contactItems;
-}
-	}
+        private void lstFiles_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (lstFiles.SelectedItem == null)
+                return;
+            CloseInTree((string)lstFiles.SelectedItem);
+            ShowTree(objFormController._PstObj.PstTree);
+        }
+
+        private void cmbSplitSize_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            c6285ec24696a664fbda25cee80197fb8 = cmbSplitSize.SelectedIndex;
+        }
+
+        /// <summary>
+        /// A PST file is chosen with the save dialog; every other destination is a folder.
+        /// </summary>
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            if (cmbFormat.SelectedIndex == 0 && !c9352357ed6b8e8840e8d156b8ea78f06.Checked)
+            {
+                if (c3694e7237c16ebb17f3724268545ea8b.ShowDialog(this) == DialogResult.OK)
+                    cc5a8785b522b196ccb7364c5fc5bcbd3.Text = ToWindowsPath(c3694e7237c16ebb17f3724268545ea8b.FileName);
+            }
+            else
+            {
+                FolderSelectDialog dialog = new FolderSelectDialog();
+                dialog.Title = "Select the destination folder";
+                if (dialog.ShowDialog(Handle))
+                    cc5a8785b522b196ccb7364c5fc5bcbd3.Text = ToWindowsPath(dialog.FileName);
+            }
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+            if (cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim().Length == 0)
+            {
+                TopMostMessageBox.Show("Please choose where to save.", cac05a4a59231ccba516dbda3da7603ab);
+                return;
+            }
+            StartSave(cmbFormat.SelectedIndex);
+        }
+
+        /// <summary>
+        /// Runs the save of the given kind on a worker thread while the window waits for it.
+        /// </summary>
+        private void StartSave(int kind)
+        {
+            LoadProcess();
+            Thread worker = new Thread(() => RunSave(kind));
+            worker.IsBackground = true;
+            worker.SetApartmentState(ApartmentState.STA);
+            worker.Start();
+        }
+
+        private void btnStop_Click(object sender, EventArgs e)
+        {
+            ce0bfb3c1087887e5f6d525b2ea917deb = true;
+        }
+
+        private void btnExportOffice365_Click(object sender, EventArgs e)
+        {
+            if (txtEmail.Text.Trim().Length == 0)
+            {
+                TopMostMessageBox.Show("Please enter the Office 365 address.", cac05a4a59231ccba516dbda3da7603ab);
+                return;
+            }
+            StartSave(10);
+        }
+
+        #endregion
+
+        #region Save
+
+        /// <summary>
+        /// Runs the save of the given kind (the format list's index, 10 for Office 365) with fresh
+        /// flags. The PST save unloads the progress state itself.
+        /// </summary>
+        private void RunSave(int kind)
+        {
+            ce0bfb3c1087887e5f6d525b2ea917deb = false;
+            c1e96ba495f65c06f7b5424155dc8d62b = false;
+            c47ed17f26954ffff3c54a0b6d6d8a5e4 = false;
+            c1acfe6be74ff90df4217aeb4a86ee5ab = 0;
+            Action[] saves = { getParameters, OnClickExportPDFAllInOne_MO, OnClickExportFolderStructure_MO, OnClickExportEmail_MO, OnClickExportFasta_MO,
+                OnClickExportEmailPDF_MO, OnClickExportPRPFFile_MO, OnClickExportHtml_MO, OnClickExportPSTFile_MO, OnClickExportPST_TAR_File_MO, ExportToOffice365 };
+            saves[kind]();
+            if (kind != 0)
+                UnLoadProcess();
+        }
+
+        /// <summary>
+        /// Walks the checked folders below node and saves their items in the given kind (the
+        /// format list's index, 10 for the Office 365 mailbox). Kind 0 writes into folderInfo, the
+        /// source's folder in the open PST; kinds 8 and 9 first make one PST for the source in
+        /// destDirectory. folderPath is node's path below the source, levels joined by a backslash;
+        /// parentNode is null at the top.
+        /// </summary>
+        private void ReadFolderStructureAdvance(int kind, PSTRepairCustomTreeNode node, PSTRepairCustomTreeNode parentNode, FolderInfo folderInfo, string destDirectory, string sourcePath, string folderPath, object reserved, string sourceFile)
+        {
+            if (kind == 8 || kind == 9)
+            {
+                string name = sourcePath.Substring(sourcePath.LastIndexOf('\\') + 1);
+                name = name.Substring(0, name.LastIndexOf('.') == -1 ? name.Length : name.LastIndexOf('.'));
+                c914b4fa623854825d0a4b78a69dfffbc = c4944f96cd48b77f2a70027f2dfcbbb7c = destDirectory + PSTRepairCommonFunctions.FOLDER_SEPERATOR + name + PSTRepairCommonFunctions.FOLDER_EXTENSION;
+                cee63f88b698275334680955e297d0abe = name;
+                cba399bdd07311f5c4ec8b43dda2965bf = sourcePath;
+                c88a0014db3eefe8d78fe6d369ad43299 = PersonalStorage.Create(c914b4fa623854825d0a4b78a69dfffbc, FileFormatVersion.Unicode);
+                c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(name);
+                ReadFolderStructureAdvance(0, node, null, c88a0014db3eefe8d78fe6d369ad43299.RootFolder, destDirectory, sourcePath, folderPath, reserved, sourceFile);
+                c88a0014db3eefe8d78fe6d369ad43299.Dispose();
+                return;
+            }
+            if (parentNode == null)
+            {
+                sourceFolder = folderInfo;
+                sourceSplitCount = c1acfe6be74ff90df4217aeb4a86ee5ab;
+            }
+            foreach (PSTRepairCustomTreeNode child in node.Nodes)
+            {
+                if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                    break;
+                if (!child.Checked)
+                    continue;
+                string name = GetNodeFolderName(child);
+                string childPath = folderPath.Length == 0 ? name : folderPath + "\\" + name;
+                DisplayStatus("Saving : " + childPath + "\r\n");
+                FolderInfo childFolder = null;
+                if (kind == 0)
+                    childFolder = GetPstFolder(childPath, child.ImageIndex == 2 ? "IPF.Appointment" : null);
+                // Kind 10 makes the folder in the mailbox (levels joined by "/"), under the source's
+                // name; contact folders are not made there.
+                ExchangeFolderInfo exchangeFolder = null;
+                if (kind == 10)
+                    recursiveFolderCreate(childPath.LastIndexOf('\\'), folderPath, ref exchangeFolder, childPath.Replace('\\', '/'), null, StrfileLocation, false, true, true, true, true, true, child.ImageIndex);
+                // Kinds 1 to 7 but 3 mirror the tree as directories.
+                string childDirectory = kind == 3 || kind > 7 ? destDirectory : PSTRepairItemWriter.UniqueFileName(destDirectory, name, "");
+                if (kind != 0 && childDirectory != destDirectory)
+                    Directory.CreateDirectory(childDirectory);
+                List<string> folderLines = new List<string>();
+                foreach (_64Bit_DescriptorItem item in GetNodeItems(child))
+                {
+                    if (ce0bfb3c1087887e5f6d525b2ea917deb || (kind == 10 && exchangeFolder == null))
+                        break;
+                    try
+                    {
+                        PSTRepairReader pstObj = objFormController._PstObj;
+                        PSTRepairEmailItemsReader email = new PSTRepairEmailItemsReader(ref pstObj, item);
+                        string subject = email.GetEmailSubject();
+                        PSTRepairTreeItem.PSTRepairItemType type = PSTRepairMessageItems.GetItemType(PSTRepairReader.GetString(email.Properties, 0x001A));
+                        if (kind == 10)
+                        {
+                            if (type == PSTRepairTreeItem.PSTRepairItemType.Appointment)
+                                Client.CreateAppointment(ConvertEWSToAppointment(new PSTRepairAppointmentReader(ref pstObj, item)), exchangeFolder.Uri);
+                            else if (type != PSTRepairTreeItem.PSTRepairItemType.Contact)
+                                Client.AppendMessage(exchangeFolder.Uri, ConvertToMessage(email));
+                        }
+                        else if (kind == 1 || kind == 5)
+                        {
+                            List<string> lines = PSTRepairItemWriter.GetHeader(email);
+                            lines.Add("");
+                            lines.AddRange(PSTRepairItemWriter.GetLines(PSTRepairItemWriter.GetBodyText(email)));
+                            lines.Add("");
+                            if (kind == 5)
+                                PSTRepairItemWriter.WritePdf(PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".pdf"), lines);
+                            else
+                                folderLines.AddRange(lines);
+                        }
+                        else if (kind == 2 || kind == 3)
+                            ConvertEmailItems(email, PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".msg"));
+                        else if (kind == 4)
+                        {
+                            folderLines.Add(">" + subject);
+                            folderLines.AddRange(PSTRepairItemWriter.GetLines(PSTRepairItemWriter.GetBodyText(email)));
+                        }
+                        else if (kind == 6)
+                            File.WriteAllLines(PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".prpf"), PSTRepairItemWriter.GetPropertyLines(email.Properties));
+                        else if (kind == 7)
+                        {
+                            string html = email.GetHTMLBody() ?? email.GetRTFBody();
+                            html = html ?? "<pre>" + WebUtility.HtmlEncode(email.GetTextBody()) + "</pre>";
+                            File.WriteAllText(PSTRepairItemWriter.UniqueFileName(childDirectory, subject, ".html"), "<pre>" + WebUtility.HtmlEncode(string.Join("\r\n", PSTRepairItemWriter.GetHeader(email))) + "</pre>\r\n" + html);
+                        }
+                        else if (kind == 0)
+                        {
+                            if (c85181dc429161c843b5448a1019b79d3.Checked)
+                                CheckPstSize(ref childFolder, child.FullPath, childPath, child.ImageIndex);
+                            if (type == PSTRepairTreeItem.PSTRepairItemType.Contact)
+                                childFolder.AddMapiMessageItem(ConvertContactItems(new PSTRepairContactReader(ref pstObj, item)));
+                            else
+                                childFolder.AddMessage(ConvertToMessage(email));
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        LogWrite("Item " + item.offsetItemIdentifier + " of " + childPath + " in " + sourcePath + " was not saved: " + e.Message);
+                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                    }
+                }
+                if (kind == 1 && folderLines.Count > 0)
+                    PSTRepairItemWriter.WritePdf(PSTRepairItemWriter.UniqueFileName(childDirectory, name, ".pdf"), folderLines);
+                if (kind == 4 && folderLines.Count > 0)
+                    File.WriteAllLines(PSTRepairItemWriter.UniqueFileName(childDirectory, name, ".fasta"), folderLines);
+                ReadFolderStructureAdvance(kind, child, node, childFolder, childDirectory, sourcePath, childPath, reserved, sourceFile);
+            }
+        }
+
+        /// <summary>
+        /// The folder at path below the source's folder in the PST being written, made where it is
+        /// missing. After a split the source's folder is the one the new file was given.
+        /// </summary>
+        private FolderInfo GetPstFolder(string path, string containerClass)
+        {
+            FolderInfo folder = c1acfe6be74ff90df4217aeb4a86ee5ab != sourceSplitCount ? c40f1f0d6b632a0999ae1004a8cd35251 : sourceFolder;
+            string[] names = path.Split('\\');
+            for (int level = 0; level < names.Length; level++)
+                folder = folder.GetSubFolder(names[level]) ?? folder.AddSubFolder(names[level], level == names.Length - 1 ? containerClass : null);
+            return folder;
+        }
+
+        /// <summary>
+        /// The email as a message, made by ConvertEmailItems through a temporary .msg file.
+        /// </summary>
+        private MapiMessage ConvertToMessage(PSTRepairEmailItemsReader email)
+        {
+            string messageFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".msg");
+            ConvertEmailItems(email, messageFile);
+            try
+            {
+                return MapiMessage.Load(messageFile);
+            }
+            finally
+            {
+                File.Delete(messageFile);
+            }
+        }
+
+        /// <summary>
+        /// The folder's name: the node's text without the item count the tree builder added.
+        /// </summary>
+        private static string GetNodeFolderName(PSTRepairCustomTreeNode node)
+        {
+            if (node.treeItem != null && node.treeItem.MessageCount > 0 && node.Text.EndsWith(" Items"))
+                return node.Text.Substring(0, node.Text.LastIndexOf(" : "));
+            return node.Text;
+        }
+
+        /// <summary>
+        /// The items of a folder of the tree: those of its node, or those found by their data.
+        /// </summary>
+        private List<_64Bit_DescriptorItem> GetNodeItems(PSTRepairCustomTreeNode node)
+        {
+            if (node.treeItem == null)
+                return new List<_64Bit_DescriptorItem>();
+            PSTRepairReader pstObj = objFormController._PstObj;
+            PSTRepairMessageItems items = new PSTRepairMessageItems(ref pstObj, node.treeItem);
+            if (node.treeItem.Identifier == 0)
+                items.ReadEmailItems(node.treeItem.LostEmailIdentifiers);
+            else
+                items.ReadEmailItems((int)node.treeItem.Identifier);
+            return items.EmailItems;
+        }
+
+        #endregion
+
+        #region Office 365
+
+        /// <summary>
+        /// Signs in, connects to the mailbox of the address given and copies every source's checked
+        /// folders into it, under the source file's name.
+        /// </summary>
+        private void ExportToOffice365()
+        {
+            try
+            {
+                pca.AcquireTokenInteractive(new[] { "https://outlook.office.com/EWS.AccessAsUser.All" }).ExecuteAsync().Wait();
+                ConnectToExchangeOnline();
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    srcMBoxFileIndex(srcMboxFiles[i]);
+                    if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                        break;
+                    StrfileLocation = srcMboxFiles[i].Substring(srcMboxFiles[i].LastIndexOf('\\') + 1);
+                    ReadFolderStructureAdvance(10, objFormController._PstObj.PstTree, null, null, "", srcMboxFiles[i], "", null, srcMboxFiles[i]);
+                }
+                string message = ce0bfb3c1087887e5f6d525b2ea917deb ? Resources.MergeMBOXProceStop : Resources.MergeMBOXProceCompl;
+                TopMostMessageBox.Show(message + Resources.msgSavedInMerge + txtEmail.Text.Trim(), cac05a4a59231ccba516dbda3da7603ab);
+                if (c1e96ba495f65c06f7b5424155dc8d62b)
+                    TopMostMessageBox.Show(Resources.FinalMiniDump, cac05a4a59231ccba516dbda3da7603ab);
+            }
+            catch (Exception e)
+            {
+                TopMostMessageBox.Show("Office 365 sign-in failed: " + e.GetBaseException().Message, cac05a4a59231ccba516dbda3da7603ab);
+            }
+        }
+
+        #endregion
+
+        #region Scan
+
+        /// <summary>
+        /// Makes the file the current one and shows its tree: a new file is scanned and added to
+        /// the loaded files, a loaded one is brought back.
+        /// </summary>
+        private void srcMBoxFileIndex(string path)
+        {
+            PSTRepairCustomTreeNode tree;
+            if (srcMboxFiles.Contains(path))
+            {
+                CloseInTree(path);
+                tree = objFormController._PstObj.PstTree;
+            }
+            else
+            {
+                DisplayStatus("Reading " + path + "\r\n");
+                tree = objFormController._AddPSTFile(path);
+                if (tree == null)
+                {
+                    TopMostMessageBox.Show(path + " is not a PST file that can be read.", cac05a4a59231ccba516dbda3da7603ab);
+                    return;
+                }
+                srcMboxFiles.Add(path);
+                OnWindow(() => lstFiles.Items.Add(path));
+            }
+            ShowTree(tree);
+        }
+
+        private void ShowTree(PSTRepairCustomTreeNode tree)
+        {
+            OnWindow(() =>
+            {
+                treeFolders.Nodes.Clear();
+                if (tree != null)
+                    treeFolders.Nodes.Add(tree);
+            });
+        }
+
+        /// <summary>
+        /// Runs the action on the window's thread, from a save's worker thread too.
+        /// </summary>
+        private void OnWindow(Action action)
+        {
+            if (InvokeRequired)
+                Invoke(action);
+            else
+                action();
+        }
+
+        /// <summary>
+        /// The save routines take a path apart at backslashes; a path from this machine's dialogs is
+        /// given to them in that form.
+        /// </summary>
+        private static string ToWindowsPath(string path)
+        {
+            return path.Replace('/', '\\');
+        }
+
+        #endregion
+
+        #region Status and progress
+
+        public void DisplayStatus(string status)
+        {
+            OnWindow(() => txtStatus.AppendText(status));
+        }
+
+        /// <summary>
+        /// Appends a line to the log file beside the output.
+        /// </summary>
+        public void LogWrite(string message)
+        {
+            try
+            {
+                string destination = cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                string folder = Directory.Exists(destination) ? destination : Path.GetDirectoryName(destination);
+                File.AppendAllText(Path.Combine(folder, "PSTRepairWizard.log"), DateTime.Now.ToString("s") + " " + message + Environment.NewLine);
+            }
+            catch { }
+        }
+
+        private void LoadProcess()
+        {
+            SetProcessRunning(true);
+        }
+
+        private void UnLoadProcess()
+        {
+            SetProcessRunning(false);
+        }
+
+        /// <summary>
+        /// While a save runs, only Stop can be used.
+        /// </summary>
+        private void SetProcessRunning(bool running)
+        {
+            OnWindow(() =>
+            {
+                foreach (Control control in grpSave.Controls)
+                    control.Enabled = !running;
+                btnAddFiles.Enabled = lstFiles.Enabled = treeFolders.Enabled = grpOffice365.Enabled = !running;
+                btnStop.Enabled = running;
+            });
+        }
+
+        /// <summary>
+        /// Gives back the memory the finished sources held.
+        /// </summary>
+        private void physicalMemory()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        private void changeMemoryTracker(int state)
+        {
+            memoryTracker = state;
+        }
+
+        #endregion
+    }
 }

@@ -36,13 +36,13 @@ namespace PSTRepairWizard
             this.grpSave = new System.Windows.Forms.GroupBox();
             this.lblFormat = new System.Windows.Forms.Label();
             this.cmbFormat = new System.Windows.Forms.ComboBox();
-            this.c324894aee087235d1d04a34ce0226911 = new System.Windows.Forms.CheckBox();
-            this.c9352357ed6b8e8840e8d156b8ea78f06 = new System.Windows.Forms.CheckBox();
-            this.c85181dc429161c843b5448a1019b79d3 = new System.Windows.Forms.CheckBox();
-            this.c67d5a6793da0e08082c31094f0a6db6e = new System.Windows.Forms.CheckBox();
+            this.chkPstPerSource = new System.Windows.Forms.CheckBox();
+            this.chkDestinationFolder = new System.Windows.Forms.CheckBox();
+            this.chkSplitPst = new System.Windows.Forms.CheckBox();
+            this.chkAllInOneFolder = new System.Windows.Forms.CheckBox();
             this.cmbSplitSize = new System.Windows.Forms.ComboBox();
             this.lblDestination = new System.Windows.Forms.Label();
-            this.cc5a8785b522b196ccb7364c5fc5bcbd3 = new System.Windows.Forms.TextBox();
+            this.txtDestination = new System.Windows.Forms.TextBox();
             this.btnBrowse = new System.Windows.Forms.Button();
             this.btnSave = new System.Windows.Forms.Button();
             this.btnStop = new System.Windows.Forms.Button();
@@ -52,7 +52,7 @@ namespace PSTRepairWizard
             this.lblPassword = new System.Windows.Forms.Label();
             this.txtPassword = new System.Windows.Forms.TextBox();
             this.btnExportOffice365 = new System.Windows.Forms.Button();
-            this.c3694e7237c16ebb17f3724268545ea8b = new System.Windows.Forms.SaveFileDialog();
+            this.dlgSavePst = new System.Windows.Forms.SaveFileDialog();
             this.grpSave.SuspendLayout();
             this.grpOffice365.SuspendLayout();
             this.SuspendLayout();
@@ -93,13 +93,13 @@ namespace PSTRepairWizard
             //
             this.grpSave.Controls.Add(this.lblFormat);
             this.grpSave.Controls.Add(this.cmbFormat);
-            this.grpSave.Controls.Add(this.c324894aee087235d1d04a34ce0226911);
-            this.grpSave.Controls.Add(this.c9352357ed6b8e8840e8d156b8ea78f06);
-            this.grpSave.Controls.Add(this.c85181dc429161c843b5448a1019b79d3);
+            this.grpSave.Controls.Add(this.chkPstPerSource);
+            this.grpSave.Controls.Add(this.chkDestinationFolder);
+            this.grpSave.Controls.Add(this.chkSplitPst);
             this.grpSave.Controls.Add(this.cmbSplitSize);
-            this.grpSave.Controls.Add(this.c67d5a6793da0e08082c31094f0a6db6e);
+            this.grpSave.Controls.Add(this.chkAllInOneFolder);
             this.grpSave.Controls.Add(this.lblDestination);
-            this.grpSave.Controls.Add(this.cc5a8785b522b196ccb7364c5fc5bcbd3);
+            this.grpSave.Controls.Add(this.txtDestination);
             this.grpSave.Controls.Add(this.btnBrowse);
             this.grpSave.Controls.Add(this.btnSave);
             this.grpSave.Controls.Add(this.btnStop);
@@ -120,23 +120,23 @@ namespace PSTRepairWizard
             this.cmbFormat.Location = new System.Drawing.Point(76, 21);
             this.cmbFormat.Size = new System.Drawing.Size(260, 21);
             //
-            // c324894aee087235d1d04a34ce0226911
+            // chkPstPerSource
             //
-            this.c324894aee087235d1d04a34ce0226911.Location = new System.Drawing.Point(10, 52);
-            this.c324894aee087235d1d04a34ce0226911.Size = new System.Drawing.Size(320, 20);
-            this.c324894aee087235d1d04a34ce0226911.Text = "One PST per source";
+            this.chkPstPerSource.Location = new System.Drawing.Point(10, 52);
+            this.chkPstPerSource.Size = new System.Drawing.Size(320, 20);
+            this.chkPstPerSource.Text = "One PST per source";
             //
-            // c9352357ed6b8e8840e8d156b8ea78f06
+            // chkDestinationFolder
             //
-            this.c9352357ed6b8e8840e8d156b8ea78f06.Location = new System.Drawing.Point(10, 76);
-            this.c9352357ed6b8e8840e8d156b8ea78f06.Size = new System.Drawing.Size(320, 20);
-            this.c9352357ed6b8e8840e8d156b8ea78f06.Text = "Destination is a folder";
+            this.chkDestinationFolder.Location = new System.Drawing.Point(10, 76);
+            this.chkDestinationFolder.Size = new System.Drawing.Size(320, 20);
+            this.chkDestinationFolder.Text = "Destination is a folder";
             //
-            // c85181dc429161c843b5448a1019b79d3
+            // chkSplitPst
             //
-            this.c85181dc429161c843b5448a1019b79d3.Location = new System.Drawing.Point(10, 100);
-            this.c85181dc429161c843b5448a1019b79d3.Size = new System.Drawing.Size(180, 20);
-            this.c85181dc429161c843b5448a1019b79d3.Text = "Split PST by size";
+            this.chkSplitPst.Location = new System.Drawing.Point(10, 100);
+            this.chkSplitPst.Size = new System.Drawing.Size(180, 20);
+            this.chkSplitPst.Text = "Split PST by size";
             //
             // cmbSplitSize
             //
@@ -146,11 +146,11 @@ namespace PSTRepairWizard
             this.cmbSplitSize.Size = new System.Drawing.Size(140, 21);
             this.cmbSplitSize.SelectedIndexChanged += new System.EventHandler(this.cmbSplitSize_SelectedIndexChanged);
             //
-            // c67d5a6793da0e08082c31094f0a6db6e
+            // chkAllInOneFolder
             //
-            this.c67d5a6793da0e08082c31094f0a6db6e.Location = new System.Drawing.Point(10, 124);
-            this.c67d5a6793da0e08082c31094f0a6db6e.Size = new System.Drawing.Size(320, 20);
-            this.c67d5a6793da0e08082c31094f0a6db6e.Text = "All sources into one folder";
+            this.chkAllInOneFolder.Location = new System.Drawing.Point(10, 124);
+            this.chkAllInOneFolder.Size = new System.Drawing.Size(320, 20);
+            this.chkAllInOneFolder.Text = "All sources into one folder";
             //
             // lblDestination
             //
@@ -158,10 +158,10 @@ namespace PSTRepairWizard
             this.lblDestination.Size = new System.Drawing.Size(320, 20);
             this.lblDestination.Text = "Destination";
             //
-            // cc5a8785b522b196ccb7364c5fc5bcbd3
+            // txtDestination
             //
-            this.cc5a8785b522b196ccb7364c5fc5bcbd3.Location = new System.Drawing.Point(10, 177);
-            this.cc5a8785b522b196ccb7364c5fc5bcbd3.Size = new System.Drawing.Size(240, 20);
+            this.txtDestination.Location = new System.Drawing.Point(10, 177);
+            this.txtDestination.Size = new System.Drawing.Size(240, 20);
             //
             // btnBrowse
             //
@@ -225,10 +225,10 @@ namespace PSTRepairWizard
             this.btnExportOffice365.Text = "Export to Office 365";
             this.btnExportOffice365.Click += new System.EventHandler(this.btnExportOffice365_Click);
             //
-            // c3694e7237c16ebb17f3724268545ea8b
+            // dlgSavePst
             //
-            this.c3694e7237c16ebb17f3724268545ea8b.DefaultExt = "pst";
-            this.c3694e7237c16ebb17f3724268545ea8b.Filter = "PST files (*.pst)|*.pst";
+            this.dlgSavePst.DefaultExt = "pst";
+            this.dlgSavePst.Filter = "PST files (*.pst)|*.pst";
             //
             // MainWindow
             //
@@ -255,13 +255,13 @@ namespace PSTRepairWizard
         private System.Windows.Forms.GroupBox grpSave;
         private System.Windows.Forms.Label lblFormat;
         private System.Windows.Forms.ComboBox cmbFormat;
-        private System.Windows.Forms.CheckBox c324894aee087235d1d04a34ce0226911;
-        private System.Windows.Forms.CheckBox c9352357ed6b8e8840e8d156b8ea78f06;
-        private System.Windows.Forms.CheckBox c85181dc429161c843b5448a1019b79d3;
-        private System.Windows.Forms.CheckBox c67d5a6793da0e08082c31094f0a6db6e;
+        private System.Windows.Forms.CheckBox chkPstPerSource;
+        private System.Windows.Forms.CheckBox chkDestinationFolder;
+        private System.Windows.Forms.CheckBox chkSplitPst;
+        private System.Windows.Forms.CheckBox chkAllInOneFolder;
         private System.Windows.Forms.ComboBox cmbSplitSize;
         private System.Windows.Forms.Label lblDestination;
-        private System.Windows.Forms.TextBox cc5a8785b522b196ccb7364c5fc5bcbd3;
+        private System.Windows.Forms.TextBox txtDestination;
         private System.Windows.Forms.Button btnBrowse;
         private System.Windows.Forms.Button btnSave;
         private System.Windows.Forms.Button btnStop;
@@ -271,34 +271,33 @@ namespace PSTRepairWizard
         private System.Windows.Forms.Label lblPassword;
         private System.Windows.Forms.TextBox txtPassword;
         private System.Windows.Forms.Button btnExportOffice365;
-        private System.Windows.Forms.SaveFileDialog c3694e7237c16ebb17f3724268545ea8b;
+        private System.Windows.Forms.SaveFileDialog dlgSavePst;
 
         // The window the tree builder reports its progress to.
         public static MainWindow _MainWindowForm;
-        // The form controller, known under both names.
+        // The form controller: the loaded files and the current one.
         private PSTRepairFormController objFormController;
-        private PSTRepairFormController c56037dc7ba2a2963a5a0441281125807;
         // The loaded source files, in the order they were added.
         private List<string> srcMboxFiles = new List<string>();
         // Output file path, the file whose size is checked, its display name and the current source.
-        private string c914b4fa623854825d0a4b78a69dfffbc = string.Empty;
-        private string c4944f96cd48b77f2a70027f2dfcbbb7c = string.Empty;
-        private string cee63f88b698275334680955e297d0abe = string.Empty;
-        private string cba399bdd07311f5c4ec8b43dda2965bf = string.Empty;
+        private string pstFilePath = string.Empty;
+        private string currentPstFilePath = string.Empty;
+        private string pstDisplayName = string.Empty;
+        private string currentSourcePath = string.Empty;
         // Caption of every message box.
-        private string cac05a4a59231ccba516dbda3da7603ab = "PST Repair Wizard";
+        private string messageCaption = "PST Repair Wizard";
         // File name of the source being exported as single emails.
-        private string cf8db5fa8f74dfa48a9d5ecd99a9b704e = string.Empty;
+        private string emailSourceFileName = string.Empty;
         // The PST being written and the folder the split file continues in.
-        private PersonalStorage c88a0014db3eefe8d78fe6d369ad43299;
-        private FolderInfo c40f1f0d6b632a0999ae1004a8cd35251;
+        private PersonalStorage pstStorage;
+        private FolderInfo splitSourceFolder;
         // Stop asked, some items failed, a split happened.
-        private volatile bool ce0bfb3c1087887e5f6d525b2ea917deb;
-        private bool c1e96ba495f65c06f7b5424155dc8d62b;
-        private bool c47ed17f26954ffff3c54a0b6d6d8a5e4;
+        private volatile bool stopRequested;
+        private bool itemsFailed;
+        private bool pstSplit;
         // Split size index (0: 2 GB, 1: 5 GB, 2: 10 GB, 3: 20 GB) and split file counter.
-        private int c6285ec24696a664fbda25cee80197fb8;
-        private int c1acfe6be74ff90df4217aeb4a86ee5ab;
+        private int splitSizeIndex;
+        private int splitFileCount;
         // The folder the current source is saved into and the split count when it began.
         private FolderInfo sourceFolder;
         private int sourceSplitCount;

@@ -28,7 +28,7 @@ namespace PSTRepairWizard
                         // made while this source was indexed. Once the flag is true, this source
                         // and all later ones are skipped.
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                         {
                             break;
                         }
@@ -49,11 +49,11 @@ namespace PSTRepairWizard
                         // there. When unchecked, each source gets a subfolder named after its
                         // file, extension included. For example, "C:\in\a.mbox" goes to
                         // "<output>\a.mbox".
-                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        if (chkAllInOneFolder.Checked == true)
+                            destdirectory = txtDestination.Text;
                         else
                         {
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             // CreateDirectory does nothing if the folder already exists, so
                             // rerunning into the same output root reuses the folders.
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
@@ -61,19 +61,19 @@ namespace PSTRepairWizard
                         // The first argument picks the kind of export. This method passes 2, and
                         // the sibling methods pass 1, 5, 6, 7, 8, 4, 9 and 3. The source path is
                         // passed twice, in the sixth and last positions.
-                        ReadFolderStructureAdvance(2, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(2, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage;
                 // The same flag that ends the loop picks between the stopped and the completed
                 // message. A run cut short still reports the output root where the finished
                 // sources were saved.
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage = Resources.MergeMBOXProceStop;
                 }
@@ -83,19 +83,19 @@ namespace PSTRepairWizard
                 }
                 // The message shows the trimmed output path, while the folder opened at 74 uses
                 // the text untrimmed.
-                strMessage += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
 
                 // This runs after all sources are done and before any message box is shown.
                 physicalMemory();
-                TopMostMessageBox.Show(strMessage, cac05a4a59231ccba516dbda3da7603ab);
-                // The second message appears only when c1e96ba495f65c06f7b5424155dc8d62b is true,
+                TopMostMessageBox.Show(strMessage, messageCaption);
+                // The second message appears only when itemsFailed is true,
                 // after the first box has been closed.
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                if (itemsFailed == true)
                 {
                     strMessage = Resources.FinalMiniDump;
-                    TopMostMessageBox.Show(strMessage, cac05a4a59231ccba516dbda3da7603ab);
+                    TopMostMessageBox.Show(strMessage, messageCaption);
                 }
 
                 // Explorer is opened only if the output root exists, so an empty or invalid path
@@ -123,7 +123,7 @@ namespace PSTRepairWizard
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
                         // A set flag after indexing ends the loop here as well, so later sources
                         // are not converted.
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
@@ -136,24 +136,24 @@ namespace PSTRepairWizard
                         string destdirectory = string.Empty;
                         // With the checkbox set, all sources share the output root. Otherwise each
                         // source gets its own subfolder named after its full file name.
-                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        if (chkAllInOneFolder.Checked == true)
+                            destdirectory = txtDestination.Text;
                         else
                         {
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(1, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(1, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 // Stopped and completed runs both append the same output path to the message.
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -161,16 +161,16 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
 
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 // The folder is opened only after both message boxes have been dismissed.
                 if (Directory.Exists(openfolder) == true)
@@ -190,7 +190,7 @@ namespace PSTRepairWizard
                     try
                     {
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                         {
                             break;
                         }
@@ -203,23 +203,23 @@ namespace PSTRepairWizard
                         }
 
                         string destdirectory = string.Empty;
-                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        if (chkAllInOneFolder.Checked == true)
+                            destdirectory = txtDestination.Text;
                         else
                         {
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(5, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(5, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -227,15 +227,15 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
 
                 if (Directory.Exists(openfolder) == true)
@@ -259,7 +259,7 @@ namespace PSTRepairWizard
                     try
                     {
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                         {
                             break;
                         }
@@ -272,23 +272,23 @@ namespace PSTRepairWizard
                         }
 
                         string destdirectory = string.Empty;
-                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        if (chkAllInOneFolder.Checked == true)
+                            destdirectory = txtDestination.Text;
                         else
                         {
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(6, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(6, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -296,16 +296,16 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
 
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 if (Directory.Exists(openfolder) == true)
                 {
@@ -327,7 +327,7 @@ namespace PSTRepairWizard
                     try
                     {
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
@@ -338,23 +338,23 @@ namespace PSTRepairWizard
                         }
 
                         string destdirectory = string.Empty;
-                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        if (chkAllInOneFolder.Checked == true)
+                            destdirectory = txtDestination.Text;
                         else
                         {
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(7, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(7, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -362,15 +362,15 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
               
                 if (Directory.Exists(openfolder) == true)
@@ -393,7 +393,7 @@ namespace PSTRepairWizard
                     try
                     {
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
@@ -404,24 +404,24 @@ namespace PSTRepairWizard
                         }
 
                         string destdirectory = string.Empty;
-                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        if (chkAllInOneFolder.Checked == true)
+                            destdirectory = txtDestination.Text;
                         else
                         {
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
 
-                        ReadFolderStructureAdvance(8, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(8, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -429,15 +429,15 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 if (Directory.Exists(openfolder) == true)
                     System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
@@ -457,7 +457,7 @@ namespace PSTRepairWizard
                     try
                     {
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
@@ -468,24 +468,24 @@ namespace PSTRepairWizard
                         }
 
                         string destdirectory = string.Empty;
-                        if (c67d5a6793da0e08082c31094f0a6db6e.Checked == true)
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                        if (chkAllInOneFolder.Checked == true)
+                            destdirectory = txtDestination.Text;
                         else
                         {
-                            destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                            destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
 
-                        ReadFolderStructureAdvance(4, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(4, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -493,15 +493,15 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
 
                 if (Directory.Exists(openfolder) == true)
@@ -527,7 +527,7 @@ namespace PSTRepairWizard
                     try
                     {
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
@@ -541,10 +541,10 @@ namespace PSTRepairWizard
                         // Unlike the other exports, this one ignores the checkbox and always uses
                         // a per-source folder. Each archive has to be built from, and then remove,
                         // a folder that holds only that source's output.
-                        destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                        destdirectory = txtDestination.Text + @"\" + PSTFileName;
                         DirectoryInfo di = Directory.CreateDirectory(destdirectory);
 
-                        ReadFolderStructureAdvance(9, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(9, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
 
                         // The inner try keeps an archiving failure from reaching the per-source
                         // catch. Either way, the loop moves on to the next source.
@@ -577,7 +577,7 @@ namespace PSTRepairWizard
                                     // The archive goes into the root output folder, not into
                                     // destdirectory. That keeps it out of the folder being packed
                                     // and out of the folder deleted at 492.
-                                    string tarFilePath = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName + "_CONVERTED.tar.gz";
+                                    string tarFilePath = txtDestination.Text + @"\" + PSTFileName + "_CONVERTED.tar.gz";
                                     success = tar.WriteTarGz(tarFilePath);
                                     if (success == true)
                                     {
@@ -596,11 +596,11 @@ namespace PSTRepairWizard
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -608,15 +608,15 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 if (Directory.Exists(openfolder) == true)
                     System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
@@ -626,7 +626,7 @@ namespace PSTRepairWizard
 
         /// <summary>
         /// Same flow with export kind 3. The output folder always comes from the source's file
-        /// name, and the file name is also stored in cf8db5fa8f74dfa48a9d5ecd99a9b704e before
+        /// name, and the file name is also stored in emailSourceFileName before
         /// conversion.
         /// </summary>
         private void OnClickExportEmail_MO()
@@ -638,7 +638,7 @@ namespace PSTRepairWizard
                     try
                     {
                         srcMBoxFileIndex(srcMboxFiles[i].ToString());
-                        if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                        if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
@@ -646,28 +646,28 @@ namespace PSTRepairWizard
                         if (indexOfSlash != -1)
                         {
                             PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
-                            // cf8db5fa8f74dfa48a9d5ecd99a9b704e is updated only when the path
+                            // emailSourceFileName is updated only when the path
                             // contains a backslash. Otherwise it keeps the value from the previous
                             // source or earlier code.
-                            cf8db5fa8f74dfa48a9d5ecd99a9b704e = PSTFileName;
+                            emailSourceFileName = PSTFileName;
                         }
                         string destdirectory = string.Empty;
 
                         // This export also always gets a per-source folder, whatever the checkbox
                         // says.
-                        destdirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text + @"\" + PSTFileName;
+                        destdirectory = txtDestination.Text + @"\" + PSTFileName;
                         DirectoryInfo di = Directory.CreateDirectory(destdirectory);
 
-                        ReadFolderStructureAdvance(3, c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(3, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
                         LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 string strMessage1;
-                if (ce0bfb3c1087887e5f6d525b2ea917deb == true)
+                if (stopRequested == true)
                 {
                     strMessage1 = Resources.MergeMBOXProceStop;
                 }
@@ -675,15 +675,15 @@ namespace PSTRepairWizard
                 {
                     strMessage1 = Resources.MergeMBOXProceCompl;
                 }
-                strMessage1 += Resources.msgSavedInMerge + cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
-                string openfolder = cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+                string openfolder = txtDestination.Text;
                 physicalMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
-                if (c1e96ba495f65c06f7b5424155dc8d62b == true)
+                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    TopMostMessageBox.Show(strMessage1, cac05a4a59231ccba516dbda3da7603ab);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
 
                 if (Directory.Exists(openfolder) == true)

@@ -255,13 +255,13 @@ namespace PSTRepairWizard
                 catch (System.Exception ex)
                 {
                     LogWrite("Folder " + SearchTerm + " was not made in the mailbox: " + ex.Message);
-                    c1e96ba495f65c06f7b5424155dc8d62b = true;
+                    itemsFailed = true;
                 }
             }
             catch (Exception ex)
             {
                 LogWrite("Folder " + SearchTerm + " was not made in the mailbox: " + ex.Message);
-                c1e96ba495f65c06f7b5424155dc8d62b = true;
+                itemsFailed = true;
             }
         }
         #endregion

@@ -29,10 +29,10 @@ namespace PSTRepairWizard
 				// When the box is unchecked, every source is written into one shared store created
 				// here. When it is checked, a separate store is created per source inside the loop
 				// below.
-				if(!c324894aee087235d1d04a34ce0226911.Checked){
-					c914b4fa623854825d0a4b78a69dfffbc=cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+				if(!chkPstPerSource.Checked){
+					pstFilePath=txtDestination.Text;
 					string filepath=string.Empty;
-					if(c9352357ed6b8e8840e8d156b8ea78f06.Checked){
+					if(chkDestinationFolder.Checked){
 						int ind=srcMboxFiles[0].ToString().LastIndexOf('\\');
 						if(ind != -1)
 						{
@@ -42,27 +42,27 @@ namespace PSTRepairWizard
 							// the outer catch then ends the whole run.
 							filepath=filepath.Substring(0,filepath.Length-4);
 						}
-						if(!System.IO.Directory.Exists(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()))
+						if(!System.IO.Directory.Exists(txtDestination.Text.Trim()))
 						{
-							DirectoryInfo info=Directory.CreateDirectory(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim());
+							DirectoryInfo info=Directory.CreateDirectory(txtDestination.Text.Trim());
 						}
-						// c4944f96cd48b77f2a70027f2dfcbbb7c (the file whose size is checked) and
-						// cee63f88b698275334680955e297d0abe (the display-name base) must be set
+						// currentPstFilePath (the file whose size is checked) and
+						// pstDisplayName (the display-name base) must be set
 						// before any item is written, because CheckPstSize reads both.
-						c914b4fa623854825d0a4b78a69dfffbc=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-						c3694e7237c16ebb17f3724268545ea8b.FileName=filepath +PSTRepairCommonFunctions.FOLDER_EXTENSION;
-						c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-						cee63f88b698275334680955e297d0abe=c3694e7237c16ebb17f3724268545ea8b.FileName;
+						pstFilePath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
+						dlgSavePst.FileName=filepath +PSTRepairCommonFunctions.FOLDER_EXTENSION;
+						currentPstFilePath=pstFilePath;
+						pstDisplayName=dlgSavePst.FileName;
 						
-						c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(c914b4fa623854825d0a4b78a69dfffbc,FileFormatVersion.Unicode);
-					    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(cee63f88b698275334680955e297d0abe);
+						pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(pstFilePath,FileFormatVersion.Unicode);
+					    pstStorage.Store.ChangeDisplayName(pstDisplayName);
 					}
 					else
 					{
-						c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-						cee63f88b698275334680955e297d0abe=c3694e7237c16ebb17f3724268545ea8b.FileName;
-						c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim(),FileFormatVersion.Unicode);
-					    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(cee63f88b698275334680955e297d0abe);
+						currentPstFilePath=pstFilePath;
+						pstDisplayName=dlgSavePst.FileName;
+						pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(txtDestination.Text.Trim(),FileFormatVersion.Unicode);
+					    pstStorage.Store.ChangeDisplayName(pstDisplayName);
 					}
 				}
 				// Each source has its own catch, so a failing source is logged and skipped, and the
@@ -76,7 +76,7 @@ namespace PSTRepairWizard
 
 								// The flag is checked before each source. Once it is set, the
 								// remaining sources are not started.
-								if(ce0bfb3c1087887e5f6d525b2ea917deb)
+								if(stopRequested)
 								{
 									break;
 								}
@@ -89,20 +89,20 @@ namespace PSTRepairWizard
 									filepath=filepath.Substring(0,filepath.Length-4);
 								}
 								FolderInfo folderInfo_write=null;
-								if (c324894aee087235d1d04a34ce0226911.Checked)
+								if (chkPstPerSource.Checked)
 								{
 									// The store from the previous source is disposed before a new
 									// one is created for this source.
-									if(c88a0014db3eefe8d78fe6d369ad43299 !=null)
-									c88a0014db3eefe8d78fe6d369ad43299.Dispose();
+									if(pstStorage !=null)
+									pstStorage.Dispose();
 									string psrFilePath=string.Empty;
-									if(c9352357ed6b8e8840e8d156b8ea78f06.Checked)
+									if(chkDestinationFolder.Checked)
 									{
-										if(!System.IO.Directory.Exists(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()))
+										if(!System.IO.Directory.Exists(txtDestination.Text.Trim()))
 										{
-											DirectoryInfo info=Directory.CreateDirectory(cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim());
+											DirectoryInfo info=Directory.CreateDirectory(txtDestination.Text.Trim());
 									    }
-										psrFilePath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
+										psrFilePath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 										//To avoid the file overwrite
 										if (System.IO.File.Exists(psrFilePath))
 						    			{
@@ -112,29 +112,29 @@ namespace PSTRepairWizard
 											// 99.
 											while (fileCount < 100)
 											{
-												psrFilePath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.UNDERSCORE+fileCount.ToString()+PSTRepairCommonFunctions.FOLDER_EXTENSION;
+												psrFilePath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.UNDERSCORE+fileCount.ToString()+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 								        		if (!System.IO.File.Exists(psrFilePath))
 								            		break;
 											    fileCount++;
 											}
 						    			}
 										string filename=filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-										c914b4fa623854825d0a4b78a69dfffbc=psrFilePath;
-										c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-										cee63f88b698275334680955e297d0abe=filename;		    
-										c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrFilePath.Trim(),FileFormatVersion.Unicode);	
-									    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(filename);
+										pstFilePath=psrFilePath;
+										currentPstFilePath=pstFilePath;
+										pstDisplayName=filename;		    
+										pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrFilePath.Trim(),FileFormatVersion.Unicode);	
+									    pstStorage.Store.ChangeDisplayName(filename);
 									}
 									else
 									{
-										string psrPath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Substring(0,cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Length-4);
+										string psrPath=txtDestination.Text.Substring(0,txtDestination.Text.Length-4);
 										psrPath=psrPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 										//To avoid the file overwrite
 										int fileCount = 0;
 										string sourceName=filepath;
 										while (fileCount < 100)
 										{
-											psrPath=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Substring(0,cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Length-4);
+											psrPath=txtDestination.Text.Substring(0,txtDestination.Text.Length-4);
 											// Each attempt puts its own counter after the source
 											// name: "a_0", then "a_1", and so on. The name found is
 											// later used for the display name.
@@ -144,61 +144,61 @@ namespace PSTRepairWizard
 							            		break;
 										    fileCount++;
 										}
-										string filename=c3694e7237c16ebb17f3724268545ea8b.FileName+PSTRepairCommonFunctions.UNDERSCORE+filepath;
-										c914b4fa623854825d0a4b78a69dfffbc=psrPath;
-										c4944f96cd48b77f2a70027f2dfcbbb7c=c914b4fa623854825d0a4b78a69dfffbc;
-										cee63f88b698275334680955e297d0abe=filename;		    
-										c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrPath.Trim(),FileFormatVersion.Unicode);	
-									    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(filename);
+										string filename=dlgSavePst.FileName+PSTRepairCommonFunctions.UNDERSCORE+filepath;
+										pstFilePath=psrPath;
+										currentPstFilePath=pstFilePath;
+										pstDisplayName=filename;		    
+										pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrPath.Trim(),FileFormatVersion.Unicode);	
+									    pstStorage.Store.ChangeDisplayName(filename);
 									}
-									folderInfo_write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder;
+									folderInfo_write=pstStorage.RootFolder;
 									
 								}else
 								{
 									try{
-										folderInfo_write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder.AddSubFolder(filepath);
+										folderInfo_write=pstStorage.RootFolder.AddSubFolder(filepath);
 									}catch(Exception ex)
 									{
 										// A subfolder name that cannot be added, for example a
 										// duplicate name in the merged store, is retried with the
 										// source index appended.
 										filepath=filepath+PSTRepairCommonFunctions.UNDERSCORE+i.ToString();
-										folderInfo_write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder.AddSubFolder(filepath);
+										folderInfo_write=pstStorage.RootFolder.AddSubFolder(filepath);
 									}
 								}
 
                        // CheckPstSize reads the current source path from this field to name the
                        // top-level folder in a split file, so it must be set before reading
                        // starts.
-                       cba399bdd07311f5c4ec8b43dda2965bf=srcMboxFiles[i].ToString();
+                       currentSourcePath=srcMboxFiles[i].ToString();
 
-                       ReadFolderStructureAdvance(0,c56037dc7ba2a2963a5a0441281125807._PstObj.PstTree,null,folderInfo_write,"",srcMboxFiles[i].ToString(),"",null,srcMboxFiles[i].ToString());
+                       ReadFolderStructureAdvance(0,objFormController._PstObj.PstTree,null,folderInfo_write,"",srcMboxFiles[i].ToString(),"",null,srcMboxFiles[i].ToString());
 						}	
 						catch(Exception ex)
 						{
 							LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
-							c1e96ba495f65c06f7b5424155dc8d62b = true;
+							itemsFailed = true;
 						}
 						
 			}
 				// The final store is disposed before the message is shown and Explorer is opened.
-				if(c88a0014db3eefe8d78fe6d369ad43299 != null)
-					c88a0014db3eefe8d78fe6d369ad43299.Dispose();
+				if(pstStorage != null)
+					pstStorage.Dispose();
 				
 				string msg;
-				if (ce0bfb3c1087887e5f6d525b2ea917deb)
+				if (stopRequested)
 					msg = PSTRepairCommonFunctions.MsgFolderCreated;
 				else
 					msg = PSTRepairCommonFunctions.mboxFolderCreated;
 				
-				string pstDirectory = cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
-				if(c9352357ed6b8e8840e8d156b8ea78f06.Checked)
+				string pstDirectory = txtDestination.Text.Trim();
+				if(chkDestinationFolder.Checked)
 				{
 						pstDirectory+=PSTRepairCommonFunctions.FOLDER_SEPERATOR;
 				}
 				else
 				{
-					if(c324894aee087235d1d04a34ce0226911.Checked || c85181dc429161c843b5448a1019b79d3.Checked)
+					if(chkPstPerSource.Checked || chkSplitPst.Checked)
 					{
 						// The files are written beside the chosen output file, so the reported path
 						// is the folder that holds it, up to and including the last separator.
@@ -207,16 +207,16 @@ namespace PSTRepairWizard
 				}
 				msg += "\nFolder Path: " + pstDirectory;
 				string destinationDirectory=string.Empty;
-				int index=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.LastIndexOf('\\');
-				if(c9352357ed6b8e8840e8d156b8ea78f06.Checked)
+				int index=txtDestination.Text.LastIndexOf('\\');
+				if(chkDestinationFolder.Checked)
 				{
-					destinationDirectory=cc5a8785b522b196ccb7364c5fc5bcbd3.Text;
+					destinationDirectory=txtDestination.Text;
 				}
 				else
 				{
 				if(index!=-1)
 				{
-					destinationDirectory=cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Substring(0);
+					destinationDirectory=txtDestination.Text.Substring(0);
 					// Keeps everything up to and including the last backslash, so Explorer opens
 					// the folder that contains the output file.
 					destinationDirectory=destinationDirectory.Remove(index+1);
@@ -224,10 +224,10 @@ namespace PSTRepairWizard
 				}
 				// Progress UI is unloaded before the modal message boxes appear.
 				UnLoadProcess();
-				DialogResult rslt = TopMostMessageBox.Show(msg, cac05a4a59231ccba516dbda3da7603ab);
-				if (c1e96ba495f65c06f7b5424155dc8d62b){
+				DialogResult rslt = TopMostMessageBox.Show(msg, messageCaption);
+				if (itemsFailed){
 					msg=PSTRepairCommonFunctions.MsgRepairCompleteOpennedFolder;
-					TopMostMessageBox.Show(msg, cac05a4a59231ccba516dbda3da7603ab);
+					TopMostMessageBox.Show(msg, messageCaption);
 				}
                 
 				if(Directory.Exists(destinationDirectory))
@@ -250,27 +250,27 @@ namespace PSTRepairWizard
 		{
 			try
 			{
-				// Measures the file currently being written (c4944f96cd48b77f2a70027f2dfcbbb7c),
+				// Measures the file currently being written (currentPstFilePath),
 				// before the next item is added. That is why every path that creates a store also
 				// updates this field.
-				long fileSize=new System.IO.FileInfo(c4944f96cd48b77f2a70027f2dfcbbb7c).Length;
-			    // Size limit chosen by c6285ec24696a664fbda25cee80197fb8: 0 gives 2 GiB
+				long fileSize=new System.IO.FileInfo(currentPstFilePath).Length;
+			    // Size limit chosen by splitSizeIndex: 0 gives 2 GiB
 			    // (2147483648 = 2^31 bytes), 1 gives 5 GiB, 2 gives 10 GiB and 3 gives 20 GiB. Any
 			    // other value keeps the 2 GiB default set here.
 			    long filesizeCheck=(long)2147483648;
-				if(c6285ec24696a664fbda25cee80197fb8==0)
+				if(splitSizeIndex==0)
 				{
 					filesizeCheck=(long)2147483648;
 				}
-				else if (c6285ec24696a664fbda25cee80197fb8==1)
+				else if (splitSizeIndex==1)
 				{
 					filesizeCheck=(long)5368709120;
 				}
-				else if(c6285ec24696a664fbda25cee80197fb8==2)
+				else if(splitSizeIndex==2)
 				{
 					filesizeCheck=(long)10737418240;
 				}
-				else if(c6285ec24696a664fbda25cee80197fb8==3)
+				else if(splitSizeIndex==3)
 				{
 					filesizeCheck=(long)21474836480;
 				}
@@ -278,43 +278,43 @@ namespace PSTRepairWizard
 				// receiving items. Only the item after the limit is crossed goes to a new file.
 				if(fileSize>filesizeCheck)
 				{
-					c47ed17f26954ffff3c54a0b6d6d8a5e4=true;
-					c1acfe6be74ff90df4217aeb4a86ee5ab++;
+					pstSplit=true;
+					splitFileCount++;
 					// The full store is disposed before its successor is created, so only one
 					// output store is open at a time.
-					c88a0014db3eefe8d78fe6d369ad43299.Dispose();
+					pstStorage.Dispose();
 					
-					string pstNextFileNamePath = c914b4fa623854825d0a4b78a69dfffbc;
+					string pstNextFileNamePath = pstFilePath;
 					// Drops the last four characters, taken as the extension, and appends the
 					// running counter. For example, with base path "D:\out\Inbox" plus a
 					// four-character extension and counter 2, the result is "D:\out\Inbox" +
 					// UNDERSCORE + "2" + FOLDER_EXTENSION. The base always comes from
-					// c914b4fa623854825d0a4b78a69dfffbc, not from the previous split file, so
+					// pstFilePath, not from the previous split file, so
 					// suffixes do not stack.
 					pstNextFileNamePath=pstNextFileNamePath.Remove(pstNextFileNamePath.Length - 4, 4);
-				    pstNextFileNamePath=pstNextFileNamePath+PSTRepairCommonFunctions.UNDERSCORE + c1acfe6be74ff90df4217aeb4a86ee5ab.ToString() + PSTRepairCommonFunctions.FOLDER_EXTENSION;
+				    pstNextFileNamePath=pstNextFileNamePath+PSTRepairCommonFunctions.UNDERSCORE + splitFileCount.ToString() + PSTRepairCommonFunctions.FOLDER_EXTENSION;
 				    
-				    c4944f96cd48b77f2a70027f2dfcbbb7c=pstNextFileNamePath;
+				    currentPstFilePath=pstNextFileNamePath;
 					
-					c88a0014db3eefe8d78fe6d369ad43299=Aspose.Email.Storage.Pst.PersonalStorage.Create(pstNextFileNamePath, FileFormatVersion.Unicode);
+					pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(pstNextFileNamePath, FileFormatVersion.Unicode);
 				    
 				    // The display name follows the same counter as the file name, so split files
 				    // can be told apart inside Outlook.
-				    string pstFileName = cee63f88b698275334680955e297d0abe  + PSTRepairCommonFunctions.UNDERSCORE + c1acfe6be74ff90df4217aeb4a86ee5ab.ToString();
-				    c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(pstFileName);
+				    string pstFileName = pstDisplayName  + PSTRepairCommonFunctions.UNDERSCORE + splitFileCount.ToString();
+				    pstStorage.Store.ChangeDisplayName(pstFileName);
                        string filepath=string.Empty;
-                       int ind=cba399bdd07311f5c4ec8b43dda2965bf.LastIndexOf('\\');
+                       int ind=currentSourcePath.LastIndexOf('\\');
                        if(ind !=-1)
                        {
-                          filepath=cba399bdd07311f5c4ec8b43dda2965bf.Substring(ind+1);
+                          filepath=currentSourcePath.Substring(ind+1);
                           filepath=filepath.Substring(0,filepath.Length-4);
                        }
                        try{
                        		// The new file gets a top-level folder named after the current source
                        		// file, mirroring what getParameters does for the first file. The
-                       		// folder is remembered in c40f1f0d6b632a0999ae1004a8cd35251.
-                       		folderInfo_Write=c88a0014db3eefe8d78fe6d369ad43299.RootFolder.AddSubFolder(filepath);
-                       		c40f1f0d6b632a0999ae1004a8cd35251=folderInfo_Write;
+                       		// folder is remembered in splitSourceFolder.
+                       		folderInfo_Write=pstStorage.RootFolder.AddSubFolder(filepath);
+                       		splitSourceFolder=folderInfo_Write;
                        	}catch(Exception ex)
                        	{}
                        	try{

@@ -21,7 +21,6 @@ namespace PSTRepairWizard
             InitializeComponent();
             _MainWindowForm = this;
             objFormController = new PSTRepairFormController();
-            c56037dc7ba2a2963a5a0441281125807 = objFormController;
             cmbFormat.SelectedIndex = 0;
             cmbSplitSize.SelectedIndex = 0;
             btnStop.Enabled = false;
@@ -74,7 +73,7 @@ namespace PSTRepairWizard
 
         private void cmbSplitSize_SelectedIndexChanged(object sender, EventArgs e)
         {
-            c6285ec24696a664fbda25cee80197fb8 = cmbSplitSize.SelectedIndex;
+            splitSizeIndex = cmbSplitSize.SelectedIndex;
         }
 
         /// <summary>
@@ -82,25 +81,25 @@ namespace PSTRepairWizard
         /// </summary>
         private void btnBrowse_Click(object sender, EventArgs e)
         {
-            if (cmbFormat.SelectedIndex == 0 && !c9352357ed6b8e8840e8d156b8ea78f06.Checked)
+            if (cmbFormat.SelectedIndex == 0 && !chkDestinationFolder.Checked)
             {
-                if (c3694e7237c16ebb17f3724268545ea8b.ShowDialog(this) == DialogResult.OK)
-                    cc5a8785b522b196ccb7364c5fc5bcbd3.Text = ToWindowsPath(c3694e7237c16ebb17f3724268545ea8b.FileName);
+                if (dlgSavePst.ShowDialog(this) == DialogResult.OK)
+                    txtDestination.Text = ToWindowsPath(dlgSavePst.FileName);
             }
             else
             {
                 FolderSelectDialog dialog = new FolderSelectDialog();
                 dialog.Title = "Select the destination folder";
                 if (dialog.ShowDialog(Handle))
-                    cc5a8785b522b196ccb7364c5fc5bcbd3.Text = ToWindowsPath(dialog.FileName);
+                    txtDestination.Text = ToWindowsPath(dialog.FileName);
             }
         }
 
         private void btnSave_Click(object sender, EventArgs e)
         {
-            if (cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim().Length == 0)
+            if (txtDestination.Text.Trim().Length == 0)
             {
-                TopMostMessageBox.Show("Please choose where to save.", cac05a4a59231ccba516dbda3da7603ab);
+                TopMostMessageBox.Show("Please choose where to save.", messageCaption);
                 return;
             }
             StartSave(cmbFormat.SelectedIndex);
@@ -120,14 +119,14 @@ namespace PSTRepairWizard
 
         private void btnStop_Click(object sender, EventArgs e)
         {
-            ce0bfb3c1087887e5f6d525b2ea917deb = true;
+            stopRequested = true;
         }
 
         private void btnExportOffice365_Click(object sender, EventArgs e)
         {
             if (txtEmail.Text.Trim().Length == 0)
             {
-                TopMostMessageBox.Show("Please enter the Office 365 address.", cac05a4a59231ccba516dbda3da7603ab);
+                TopMostMessageBox.Show("Please enter the Office 365 address.", messageCaption);
                 return;
             }
             StartSave(10);
@@ -143,10 +142,10 @@ namespace PSTRepairWizard
         /// </summary>
         private void RunSave(int kind)
         {
-            ce0bfb3c1087887e5f6d525b2ea917deb = false;
-            c1e96ba495f65c06f7b5424155dc8d62b = false;
-            c47ed17f26954ffff3c54a0b6d6d8a5e4 = false;
-            c1acfe6be74ff90df4217aeb4a86ee5ab = 0;
+            stopRequested = false;
+            itemsFailed = false;
+            pstSplit = false;
+            splitFileCount = 0;
             Action[] saves = { getParameters, OnClickExportPDFAllInOne_MO, OnClickExportFolderStructure_MO, OnClickExportEmail_MO, OnClickExportFasta_MO,
                 OnClickExportEmailPDF_MO, OnClickExportPRPFFile_MO, OnClickExportHtml_MO, OnClickExportPSTFile_MO, OnClickExportPST_TAR_File_MO, ExportToOffice365 };
             saves[kind]();
@@ -167,23 +166,23 @@ namespace PSTRepairWizard
             {
                 string name = sourcePath.Substring(sourcePath.LastIndexOf('\\') + 1);
                 name = name.Substring(0, name.LastIndexOf('.') == -1 ? name.Length : name.LastIndexOf('.'));
-                c914b4fa623854825d0a4b78a69dfffbc = c4944f96cd48b77f2a70027f2dfcbbb7c = destDirectory + PSTRepairCommonFunctions.FOLDER_SEPERATOR + name + PSTRepairCommonFunctions.FOLDER_EXTENSION;
-                cee63f88b698275334680955e297d0abe = name;
-                cba399bdd07311f5c4ec8b43dda2965bf = sourcePath;
-                c88a0014db3eefe8d78fe6d369ad43299 = PersonalStorage.Create(c914b4fa623854825d0a4b78a69dfffbc, FileFormatVersion.Unicode);
-                c88a0014db3eefe8d78fe6d369ad43299.Store.ChangeDisplayName(name);
-                ReadFolderStructureAdvance(0, node, null, c88a0014db3eefe8d78fe6d369ad43299.RootFolder, destDirectory, sourcePath, folderPath, reserved, sourceFile);
-                c88a0014db3eefe8d78fe6d369ad43299.Dispose();
+                pstFilePath = currentPstFilePath = destDirectory + PSTRepairCommonFunctions.FOLDER_SEPERATOR + name + PSTRepairCommonFunctions.FOLDER_EXTENSION;
+                pstDisplayName = name;
+                currentSourcePath = sourcePath;
+                pstStorage = PersonalStorage.Create(pstFilePath, FileFormatVersion.Unicode);
+                pstStorage.Store.ChangeDisplayName(name);
+                ReadFolderStructureAdvance(0, node, null, pstStorage.RootFolder, destDirectory, sourcePath, folderPath, reserved, sourceFile);
+                pstStorage.Dispose();
                 return;
             }
             if (parentNode == null)
             {
                 sourceFolder = folderInfo;
-                sourceSplitCount = c1acfe6be74ff90df4217aeb4a86ee5ab;
+                sourceSplitCount = splitFileCount;
             }
             foreach (PSTRepairCustomTreeNode child in node.Nodes)
             {
-                if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                if (stopRequested)
                     break;
                 if (!child.Checked)
                     continue;
@@ -205,7 +204,7 @@ namespace PSTRepairWizard
                 List<string> folderLines = new List<string>();
                 foreach (_64Bit_DescriptorItem item in GetNodeItems(child))
                 {
-                    if (ce0bfb3c1087887e5f6d525b2ea917deb || (kind == 10 && exchangeFolder == null))
+                    if (stopRequested || (kind == 10 && exchangeFolder == null))
                         break;
                     try
                     {
@@ -248,7 +247,7 @@ namespace PSTRepairWizard
                         }
                         else if (kind == 0)
                         {
-                            if (c85181dc429161c843b5448a1019b79d3.Checked)
+                            if (chkSplitPst.Checked)
                                 CheckPstSize(ref childFolder, child.FullPath, childPath, child.ImageIndex);
                             if (type == PSTRepairTreeItem.PSTRepairItemType.Contact)
                                 childFolder.AddMapiMessageItem(ConvertContactItems(new PSTRepairContactReader(ref pstObj, item)));
@@ -259,7 +258,7 @@ namespace PSTRepairWizard
                     catch (Exception e)
                     {
                         LogWrite("Item " + item.offsetItemIdentifier + " of " + childPath + " in " + sourcePath + " was not saved: " + e.Message);
-                        c1e96ba495f65c06f7b5424155dc8d62b = true;
+                        itemsFailed = true;
                     }
                 }
                 if (kind == 1 && folderLines.Count > 0)
@@ -276,7 +275,7 @@ namespace PSTRepairWizard
         /// </summary>
         private FolderInfo GetPstFolder(string path, string containerClass)
         {
-            FolderInfo folder = c1acfe6be74ff90df4217aeb4a86ee5ab != sourceSplitCount ? c40f1f0d6b632a0999ae1004a8cd35251 : sourceFolder;
+            FolderInfo folder = splitFileCount != sourceSplitCount ? splitSourceFolder : sourceFolder;
             string[] names = path.Split('\\');
             for (int level = 0; level < names.Length; level++)
                 folder = folder.GetSubFolder(names[level]) ?? folder.AddSubFolder(names[level], level == names.Length - 1 ? containerClass : null);
@@ -343,19 +342,19 @@ namespace PSTRepairWizard
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
                     srcMBoxFileIndex(srcMboxFiles[i]);
-                    if (ce0bfb3c1087887e5f6d525b2ea917deb)
+                    if (stopRequested)
                         break;
                     StrfileLocation = srcMboxFiles[i].Substring(srcMboxFiles[i].LastIndexOf('\\') + 1);
                     ReadFolderStructureAdvance(10, objFormController._PstObj.PstTree, null, null, "", srcMboxFiles[i], "", null, srcMboxFiles[i]);
                 }
-                string message = ce0bfb3c1087887e5f6d525b2ea917deb ? Resources.MergeMBOXProceStop : Resources.MergeMBOXProceCompl;
-                TopMostMessageBox.Show(message + Resources.msgSavedInMerge + txtEmail.Text.Trim(), cac05a4a59231ccba516dbda3da7603ab);
-                if (c1e96ba495f65c06f7b5424155dc8d62b)
-                    TopMostMessageBox.Show(Resources.FinalMiniDump, cac05a4a59231ccba516dbda3da7603ab);
+                string message = stopRequested ? Resources.MergeMBOXProceStop : Resources.MergeMBOXProceCompl;
+                TopMostMessageBox.Show(message + Resources.msgSavedInMerge + txtEmail.Text.Trim(), messageCaption);
+                if (itemsFailed)
+                    TopMostMessageBox.Show(Resources.FinalMiniDump, messageCaption);
             }
             catch (Exception e)
             {
-                TopMostMessageBox.Show("Office 365 sign-in failed: " + e.GetBaseException().Message, cac05a4a59231ccba516dbda3da7603ab);
+                TopMostMessageBox.Show("Office 365 sign-in failed: " + e.GetBaseException().Message, messageCaption);
             }
         }
 
@@ -381,7 +380,7 @@ namespace PSTRepairWizard
                 tree = objFormController._AddPSTFile(path);
                 if (tree == null)
                 {
-                    TopMostMessageBox.Show(path + " is not a PST file that can be read.", cac05a4a59231ccba516dbda3da7603ab);
+                    TopMostMessageBox.Show(path + " is not a PST file that can be read.", messageCaption);
                     return;
                 }
                 srcMboxFiles.Add(path);
@@ -436,7 +435,7 @@ namespace PSTRepairWizard
         {
             try
             {
-                string destination = cc5a8785b522b196ccb7364c5fc5bcbd3.Text.Trim();
+                string destination = txtDestination.Text.Trim();
                 string folder = Directory.Exists(destination) ? destination : Path.GetDirectoryName(destination);
                 File.AppendAllText(Path.Combine(folder, "PSTRepairWizard.log"), DateTime.Now.ToString("s") + " " + message + Environment.NewLine);
             }

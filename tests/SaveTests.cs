@@ -75,21 +75,21 @@ namespace PSTRepairWizard.Tests
             using (MainWindow window = TestSupport.LoadWindow("unicode-one-email.pst"))
             {
                 Aspose.Email.Storage.Pst.PersonalStorage first = Aspose.Email.Storage.Pst.PersonalStorage.Create(Path.Combine(folder, "out.pst"), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
-                TestSupport.SetField(window, "c88a0014db3eefe8d78fe6d369ad43299", first);
-                TestSupport.SetField(window, "c914b4fa623854825d0a4b78a69dfffbc", Path.Combine(folder, "out.pst"));
-                TestSupport.SetField(window, "c4944f96cd48b77f2a70027f2dfcbbb7c", full);
-                TestSupport.SetField(window, "cee63f88b698275334680955e297d0abe", "out");
-                TestSupport.SetField(window, "cba399bdd07311f5c4ec8b43dda2965bf", TestSupport.Sample("unicode-one-email.pst"));
+                TestSupport.SetField(window, "pstStorage", first);
+                TestSupport.SetField(window, "pstFilePath", Path.Combine(folder, "out.pst"));
+                TestSupport.SetField(window, "currentPstFilePath", full);
+                TestSupport.SetField(window, "pstDisplayName", "out");
+                TestSupport.SetField(window, "currentSourcePath", TestSupport.Sample("unicode-one-email.pst"));
                 object[] arguments = { first.RootFolder, "", "Top of Outlook data file\\Sample1", 8 };
 
                 TestSupport.Call(window, "CheckPstSize", arguments);
                 ((Aspose.Email.Storage.Pst.FolderInfo)arguments[0]).AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(new Aspose.Email.MailMessage { Subject = "next" }, null));
-                TestSupport.Field<Aspose.Email.Storage.Pst.PersonalStorage>(window, "c88a0014db3eefe8d78fe6d369ad43299").Dispose();
+                TestSupport.Field<Aspose.Email.Storage.Pst.PersonalStorage>(window, "pstStorage").Dispose();
 
                 Assert.Equal("next", TestSupport.MsgSubject(TestSupport.PstEntries(Path.Combine(folder, "out_1.pst"))["unicode-one-email/Top of Outlook data file/Sample1/0001.msg"]));
 
                 // A next file that can't be made leaves the item to the caller, which logs it.
-                TestSupport.SetField(window, "c4944f96cd48b77f2a70027f2dfcbbb7c", full);
+                TestSupport.SetField(window, "currentPstFilePath", full);
                 Directory.CreateDirectory(Path.Combine(folder, "out_2.pst"));
                 Assert.Throws<System.UnauthorizedAccessException>(() => TestSupport.Call(window, "CheckPstSize", arguments));
             }
@@ -126,7 +126,7 @@ namespace PSTRepairWizard.Tests
                 Assert.Equal(new[] { "Please choose where to save." }, TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "btnSave_Click", null, null)));
 
                 TestSupport.SetDestination(window, output);
-                TestSupport.SetField(window, "ce0bfb3c1087887e5f6d525b2ea917deb", true);
+                TestSupport.SetField(window, "stopRequested", true);
                 List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
 
                 Assert.StartsWith(PSTRepairCommonFunctions.MsgFolderCreated, messages.First());

@@ -76,9 +76,9 @@ namespace PSTRepairWizard.Tests
 
         public static void SetDestination(MainWindow window, string destination, bool perSource = false, bool toFolder = false)
         {
-            Field<TextBox>(window, "cc5a8785b522b196ccb7364c5fc5bcbd3").Text = destination.Replace('/', '\\');
-            Field<CheckBox>(window, "c324894aee087235d1d04a34ce0226911").Checked = perSource;
-            Field<CheckBox>(window, "c9352357ed6b8e8840e8d156b8ea78f06").Checked = toFolder;
+            Field<TextBox>(window, "txtDestination").Text = destination.Replace('/', '\\');
+            Field<CheckBox>(window, "chkPstPerSource").Checked = perSource;
+            Field<CheckBox>(window, "chkDestinationFolder").Checked = toFolder;
         }
 
         /// <summary>

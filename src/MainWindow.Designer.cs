@@ -278,7 +278,7 @@ namespace PSTRepairWizard
         // The form controller: the loaded files and the current one.
         private PSTRepairFormController objFormController;
         // The loaded source files, in the order they were added.
-        private List<string> srcMboxFiles = new List<string>();
+        private List<string> sourceFiles = new List<string>();
         // Output file path, the file whose size is checked, its display name and the current source.
         private string pstFilePath = string.Empty;
         private string currentPstFilePath = string.Empty;
@@ -302,13 +302,13 @@ namespace PSTRepairWizard
         private FolderInfo sourceFolder;
         private int sourceSplitCount;
         // State of the archive step of the PST + TAR save.
-        private int memoryTracker;
+        private int archiveState;
         // Office 365.
         private IPublicClientApplication pca;
         private IEWSClient Client;
         private OAuthNetworkCredential credentials;
         private string _authority = "https://outlook.office365.com/EWS/Exchange.asmx";
         private ExchangeMailboxInfo _MailboxInfo;
-        private string StrfileLocation = string.Empty;
+        private string sourceFileName = string.Empty;
     }
 }

@@ -8,9 +8,9 @@ namespace PSTRepairWizard
 {
     public partial class MainWindow : Form
     {
-        #region Menu Item Multiple MBOX events
+        #region Save each source in another format
         /// <summary>
-        /// Exports each selected source in srcMboxFiles in list order with export kind 2, then
+        /// Exports each selected source in sourceFiles in list order with export kind 2, then
         /// reports the result once and opens the output root. A source that throws is logged and
         /// skipped by the inner catch, which sets the flag for the closing note, and the loop goes
         /// on with the next one. An error in the reporting part is swallowed by the outer catch, so
@@ -20,14 +20,14 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
                         // Indexing runs before the flag is checked, so the check sees any change
                         // made while this source was indexed. Once the flag is true, this source
                         // and all later ones are skipped.
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                         {
                             break;
@@ -37,18 +37,18 @@ namespace PSTRepairWizard
                         // If the path has no backslash, PSTFileName stays empty. The per-source
                         // folder then becomes the output root plus a trailing "\", so the output
                         // lands in the root itself.
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
                         // When checked, every source writes into the same root folder, so output
                         // from several sources with matching folder names ends up side by side
                         // there. When unchecked, each source gets a subfolder named after its
-                        // file, extension included. For example, "C:\in\a.mbox" goes to
-                        // "<output>\a.mbox".
+                        // file, extension included. For example, "C:\in\a.pst" goes to
+                        // "<output>\a.pst".
                         if (chkAllInOneFolder.Checked == true)
                             destdirectory = txtDestination.Text;
                         else
@@ -61,11 +61,11 @@ namespace PSTRepairWizard
                         // The first argument picks the kind of export. This method passes 2, and
                         // the sibling methods pass 1, 5, 6, 7, 8, 4, 9 and 3. The source path is
                         // passed twice, in the sixth and last positions.
-                        ReadFolderStructureAdvance(2, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(2, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -88,7 +88,7 @@ namespace PSTRepairWizard
                 string openfolder = txtDestination.Text;
 
                 // This runs after all sources are done and before any message box is shown.
-                physicalMemory();
+                ReleaseMemory();
                 TopMostMessageBox.Show(strMessage, messageCaption);
                 // The second message appears only when itemsFailed is true,
                 // after the first box has been closed.
@@ -116,21 +116,21 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         // A set flag after indexing ends the loop here as well, so later sources
                         // are not converted.
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -143,11 +143,11 @@ namespace PSTRepairWizard
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(1, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(1, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -164,7 +164,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
 
                 if (itemsFailed == true)
@@ -185,21 +185,21 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                         {
                             break;
                         }
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -210,11 +210,11 @@ namespace PSTRepairWizard
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(5, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(5, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -230,7 +230,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
@@ -254,21 +254,21 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                         {
                             break;
                         }
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -279,11 +279,11 @@ namespace PSTRepairWizard
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(6, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(6, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -299,7 +299,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 TopMostMessageBox.Show(strMessage1, messageCaption);
 
                 if (itemsFailed == true)
@@ -322,19 +322,19 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -345,11 +345,11 @@ namespace PSTRepairWizard
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(7, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(7, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -365,7 +365,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
@@ -388,19 +388,19 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -412,11 +412,11 @@ namespace PSTRepairWizard
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
 
-                        ReadFolderStructureAdvance(8, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(8, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -432,7 +432,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
@@ -452,19 +452,19 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -476,11 +476,11 @@ namespace PSTRepairWizard
                             DirectoryInfo di = Directory.CreateDirectory(destdirectory);
                         }
 
-                        ReadFolderStructureAdvance(4, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(4, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -496,7 +496,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
@@ -522,19 +522,19 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                         }
                         string destdirectory = string.Empty;
 
@@ -544,7 +544,7 @@ namespace PSTRepairWizard
                         destdirectory = txtDestination.Text + @"\" + PSTFileName;
                         DirectoryInfo di = Directory.CreateDirectory(destdirectory);
 
-                        ReadFolderStructureAdvance(9, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(9, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
 
                         // The inner try keeps an archiving failure from reaching the per-source
                         // catch. Either way, the loop moves on to the next source.
@@ -553,7 +553,7 @@ namespace PSTRepairWizard
                             // Called before the archive is built and again at 491 only once the
                             // archive has been written, so the tracker moves to its second state
                             // only for a source whose archive exists.
-                            changeMemoryTracker(-1);
+                            changeArchiveState(-1);
                             Chilkat.Tar tar = new Chilkat.Tar();
                             // If unlocking fails, nothing is archived and the converted folder is
                             // left as written.
@@ -568,8 +568,8 @@ namespace PSTRepairWizard
                                 if (success == true)
                                 {
                                     // This strips the last extension before naming the archive.
-                                    // For example, "inbox.mbox" becomes "inbox_CONVERTED.tar.gz",
-                                    // and a name with no dot is kept whole. "a.b.mbox" keeps
+                                    // For example, "inbox.pst" becomes "inbox_CONVERTED.tar.gz",
+                                    // and a name with no dot is kept whole. "a.b.pst" keeps
                                     // "a.b".
                                     int indexOfDot = PSTFileName.LastIndexOf('.');
                                     if (indexOfDot != -1)
@@ -581,7 +581,7 @@ namespace PSTRepairWizard
                                     success = tar.WriteTarGz(tarFilePath);
                                     if (success == true)
                                     {
-                                        changeMemoryTracker(-2);
+                                        changeArchiveState(-2);
                                         // The per-source folder is deleted only after WriteTarGz
                                         // succeeds. If unlocking, adding the folder or writing
                                         // fails, the converted files stay in place uncompressed,
@@ -595,7 +595,7 @@ namespace PSTRepairWizard
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -611,7 +611,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
@@ -633,19 +633,19 @@ namespace PSTRepairWizard
         {
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
                     try
                     {
-                        srcMBoxFileIndex(srcMboxFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i].ToString());
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = srcMboxFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
                             // emailSourceFileName is updated only when the path
                             // contains a backslash. Otherwise it keeps the value from the previous
                             // source or earlier code.
@@ -658,11 +658,11 @@ namespace PSTRepairWizard
                         destdirectory = txtDestination.Text + @"\" + PSTFileName;
                         DirectoryInfo di = Directory.CreateDirectory(destdirectory);
 
-                        ReadFolderStructureAdvance(3, objFormController._PstObj.PstTree, null, null, destdirectory, srcMboxFiles[i].ToString(), "", null, srcMboxFiles[i].ToString());
+                        ReadFolderStructureAdvance(3, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
                     }
                     catch (Exception ex)
                     {
-                        LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+                        LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
                         itemsFailed = true;
                     }
                 }
@@ -678,7 +678,7 @@ namespace PSTRepairWizard
                 strMessage1 += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
                 string openfolder = txtDestination.Text;
-                physicalMemory();
+                ReleaseMemory();
                 var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
@@ -695,6 +695,6 @@ namespace PSTRepairWizard
             { 
             }
         }
-        #endregion Menu item events
+        #endregion Save each source in another format
     }
 }

@@ -22,7 +22,7 @@ namespace PSTRepairWizard
         /// one unreadable field does not stop the rest. Returns null if the appointment cannot be
         /// built, so callers must handle null.
         /// </summary>
-        private Appointment ConvertEWSToAppointment(PSTRepairAppointmentReader oAppointment)
+        private Appointment ConvertToEWSAppointment(PSTRepairAppointmentReader oAppointment)
         {
             try
             {
@@ -108,11 +108,11 @@ namespace PSTRepairWizard
         }
         #endregion
 
-        #region Closes the File in Tree
+        #region Reopens the File in Tree
         /// <summary>
-        /// Closes the File in Tree
+        /// Makes the loaded file the current one again, its blocks read back
         /// </summary>
-        private void CloseInTree(string FileLocation)
+        private void ReopenInTree(string FileLocation)
         {
             try
             {
@@ -187,7 +187,7 @@ namespace PSTRepairWizard
 
         #region Creates the Folders in Exchange
 
-        private void recursiveFolderCreate(int slashIndex, string parentPath, ref ExchangeFolderInfo _CurrentFolderInfo, string SearchTerm, FolderInfo ChildNode, string topParentPath, bool bConfidential, bool chkE, bool chkM, bool chkN, bool chkA, bool chkSchedule, int SelectedNodeType)
+        private void CreateMailboxFolder(int slashIndex, string parentPath, ref ExchangeFolderInfo _CurrentFolderInfo, string SearchTerm, FolderInfo ChildNode, string topParentPath, bool bConfidential, bool chkE, bool chkM, bool chkN, bool chkA, bool chkSchedule, int SelectedNodeType)
         {
             try
             {
@@ -237,9 +237,9 @@ namespace PSTRepairWizard
                     {
                         // Stored paths use backslashes and the client expects slashes. For
                         // example, "Inbox\Sub" becomes "Inbox/Sub" and is created under
-                        // StrfileLocation.
+                        // sourceFileName.
                         string changdParentPath = parentFolderName.Replace(@"\", "/");
-                        string FinalParentPath = StrfileLocation + @"/" + changdParentPath;
+                        string FinalParentPath = sourceFileName + @"/" + changdParentPath;
                         // The IPF.Appointment folder class makes this a calendar folder, so
                         // appointments can be stored in it.
                         _CurrentFolderInfo = Client.CreateFolder(_MailboxInfo.RootUri, FinalParentPath, null, "IPF.Appointment");
@@ -247,7 +247,7 @@ namespace PSTRepairWizard
                     else
                     {
                         string changdParentPath = parentFolderName.Replace(@"\", "/");
-                        string FinalParentPath = StrfileLocation + @"/" + changdParentPath;
+                        string FinalParentPath = sourceFileName + @"/" + changdParentPath;
                         // With no folder class given, this creates an ordinary mail folder.
                         _CurrentFolderInfo = Client.CreateFolder(_MailboxInfo.RootUri, FinalParentPath);
                     }

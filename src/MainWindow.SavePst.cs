@@ -22,7 +22,7 @@ namespace PSTRepairWizard
 {
 	public partial class MainWindow : Form
 	{
-		void getParameters()
+		void SaveAsPst()
 		{
 			try
 			{
@@ -33,10 +33,10 @@ namespace PSTRepairWizard
 					pstFilePath=txtDestination.Text;
 					string filepath=string.Empty;
 					if(chkDestinationFolder.Checked){
-						int ind=srcMboxFiles[0].ToString().LastIndexOf('\\');
+						int ind=sourceFiles[0].ToString().LastIndexOf('\\');
 						if(ind != -1)
 						{
-							filepath=srcMboxFiles[0].ToString().Substring(ind+1);
+							filepath=sourceFiles[0].ToString().Substring(ind+1);
 							// Strips the last four characters, taken as the extension, from the
 							// source file name. A name shorter than four characters throws, and
 							// the outer catch then ends the whole run.
@@ -67,12 +67,12 @@ namespace PSTRepairWizard
 				}
 				// Each source has its own catch, so a failing source is logged and skipped, and the
 				// remaining sources are still processed.
-				for (int i=0;i< srcMboxFiles.Count;i++)
+				for (int i=0;i< sourceFiles.Count;i++)
 				{
 					try
 						{	
-							LogWrite(srcMboxFiles[i].ToString());
-							srcMBoxFileIndex(srcMboxFiles[i].ToString());
+							LogWrite(sourceFiles[i].ToString());
+							LoadSourceFile(sourceFiles[i].ToString());
 
 								// The flag is checked before each source. Once it is set, the
 								// remaining sources are not started.
@@ -82,10 +82,10 @@ namespace PSTRepairWizard
 								}
 								string filepath=string.Empty;
 								
-								int ind=srcMboxFiles[i].ToString().LastIndexOf('\\');
+								int ind=sourceFiles[i].ToString().LastIndexOf('\\');
 								if(ind !=-1)
 								{
-									filepath=srcMboxFiles[i].ToString().Substring(ind+1);
+									filepath=sourceFiles[i].ToString().Substring(ind+1);
 									filepath=filepath.Substring(0,filepath.Length-4);
 								}
 								FolderInfo folderInfo_write=null;
@@ -170,13 +170,13 @@ namespace PSTRepairWizard
                        // CheckPstSize reads the current source path from this field to name the
                        // top-level folder in a split file, so it must be set before reading
                        // starts.
-                       currentSourcePath=srcMboxFiles[i].ToString();
+                       currentSourcePath=sourceFiles[i].ToString();
 
-                       ReadFolderStructureAdvance(0,objFormController._PstObj.PstTree,null,folderInfo_write,"",srcMboxFiles[i].ToString(),"",null,srcMboxFiles[i].ToString());
+                       ReadFolderStructureAdvance(0,objFormController._PstObj.PstTree,null,folderInfo_write,"",sourceFiles[i].ToString(),"",null,sourceFiles[i].ToString());
 						}	
 						catch(Exception ex)
 						{
-							LogWrite(srcMboxFiles[i] + " was not saved: " + ex.Message);
+							LogWrite(sourceFiles[i] + " was not saved: " + ex.Message);
 							itemsFailed = true;
 						}
 						
@@ -311,7 +311,7 @@ namespace PSTRepairWizard
                        }
                        try{
                        		// The new file gets a top-level folder named after the current source
-                       		// file, mirroring what getParameters does for the first file. The
+                       		// file, mirroring what SaveAsPst does for the first file. The
                        		// folder is remembered in splitSourceFolder.
                        		folderInfo_Write=pstStorage.RootFolder.AddSubFolder(filepath);
                        		splitSourceFolder=folderInfo_Write;
@@ -456,8 +456,8 @@ namespace PSTRepairWizard
 						// Each attachment is written to a temporary file, attached from that path,
 						// and the temporary file is deleted afterwards whether or not attaching
 						// succeeded.
-						TemporaryFiles tempFlies=new TemporaryFiles();
-						String tmpFilename = tempFlies.CreateTemporaryFile(attach.GetAttachmentData(),attach.GetAttachmentFileName());
+						TemporaryFiles tempFiles=new TemporaryFiles();
+						String tmpFilename = tempFiles.CreateTemporaryFile(attach.GetAttachmentData(),attach.GetAttachmentFileName());
 						
 						try {
 							if(File.Exists(tmpFilename))
@@ -466,7 +466,7 @@ namespace PSTRepairWizard
 						catch{}
 						try
 						{
-							tempFlies.DeleteTemporaryFile(tmpFilename);
+							tempFiles.DeleteTemporaryFile(tmpFilename);
 						}
 						catch{}
 					}

@@ -59,7 +59,7 @@ namespace PSTRepairWizard
                 if (dialog.ShowDialog(this) != DialogResult.OK)
                     return;
                 foreach (string fileName in dialog.FileNames)
-                    srcMBoxFileIndex(ToWindowsPath(fileName));
+                    LoadSourceFile(ToWindowsPath(fileName));
             }
         }
 
@@ -67,7 +67,7 @@ namespace PSTRepairWizard
         {
             if (lstFiles.SelectedItem == null)
                 return;
-            CloseInTree((string)lstFiles.SelectedItem);
+            ReopenInTree((string)lstFiles.SelectedItem);
             ShowTree(objFormController._PstObj.PstTree);
         }
 
@@ -146,7 +146,7 @@ namespace PSTRepairWizard
             itemsFailed = false;
             pstSplit = false;
             splitFileCount = 0;
-            Action[] saves = { getParameters, OnClickExportPDFAllInOne_MO, OnClickExportFolderStructure_MO, OnClickExportEmail_MO, OnClickExportFasta_MO,
+            Action[] saves = { SaveAsPst, OnClickExportPDFAllInOne_MO, OnClickExportFolderStructure_MO, OnClickExportEmail_MO, OnClickExportFasta_MO,
                 OnClickExportEmailPDF_MO, OnClickExportPRPFFile_MO, OnClickExportHtml_MO, OnClickExportPSTFile_MO, OnClickExportPST_TAR_File_MO, ExportToOffice365 };
             saves[kind]();
             if (kind != 0)
@@ -196,7 +196,7 @@ namespace PSTRepairWizard
                 // name; contact folders are not made there.
                 ExchangeFolderInfo exchangeFolder = null;
                 if (kind == 10)
-                    recursiveFolderCreate(childPath.LastIndexOf('\\'), folderPath, ref exchangeFolder, childPath.Replace('\\', '/'), null, StrfileLocation, false, true, true, true, true, true, child.ImageIndex);
+                    CreateMailboxFolder(childPath.LastIndexOf('\\'), folderPath, ref exchangeFolder, childPath.Replace('\\', '/'), null, sourceFileName, false, true, true, true, true, true, child.ImageIndex);
                 // Kinds 1 to 7 but 3 mirror the tree as directories.
                 string childDirectory = kind == 3 || kind > 7 ? destDirectory : PSTRepairItemWriter.UniqueFileName(destDirectory, name, "");
                 if (kind != 0 && childDirectory != destDirectory)
@@ -215,7 +215,7 @@ namespace PSTRepairWizard
                         if (kind == 10)
                         {
                             if (type == PSTRepairTreeItem.PSTRepairItemType.Appointment)
-                                Client.CreateAppointment(ConvertEWSToAppointment(new PSTRepairAppointmentReader(ref pstObj, item)), exchangeFolder.Uri);
+                                Client.CreateAppointment(ConvertToEWSAppointment(new PSTRepairAppointmentReader(ref pstObj, item)), exchangeFolder.Uri);
                             else if (type != PSTRepairTreeItem.PSTRepairItemType.Contact)
                                 Client.AppendMessage(exchangeFolder.Uri, ConvertToMessage(email));
                         }
@@ -339,13 +339,13 @@ namespace PSTRepairWizard
             {
                 pca.AcquireTokenInteractive(new[] { "https://outlook.office.com/EWS.AccessAsUser.All" }).ExecuteAsync().Wait();
                 ConnectToExchangeOnline();
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourceFiles.Count; i++)
                 {
-                    srcMBoxFileIndex(srcMboxFiles[i]);
+                    LoadSourceFile(sourceFiles[i]);
                     if (stopRequested)
                         break;
-                    StrfileLocation = srcMboxFiles[i].Substring(srcMboxFiles[i].LastIndexOf('\\') + 1);
-                    ReadFolderStructureAdvance(10, objFormController._PstObj.PstTree, null, null, "", srcMboxFiles[i], "", null, srcMboxFiles[i]);
+                    sourceFileName = sourceFiles[i].Substring(sourceFiles[i].LastIndexOf('\\') + 1);
+                    ReadFolderStructureAdvance(10, objFormController._PstObj.PstTree, null, null, "", sourceFiles[i], "", null, sourceFiles[i]);
                 }
                 string message = stopRequested ? Resources.MergeMBOXProceStop : Resources.MergeMBOXProceCompl;
                 TopMostMessageBox.Show(message + Resources.msgSavedInMerge + txtEmail.Text.Trim(), messageCaption);
@@ -366,12 +366,12 @@ namespace PSTRepairWizard
         /// Makes the file the current one and shows its tree: a new file is scanned and added to
         /// the loaded files, a loaded one is brought back.
         /// </summary>
-        private void srcMBoxFileIndex(string path)
+        private void LoadSourceFile(string path)
         {
             PSTRepairCustomTreeNode tree;
-            if (srcMboxFiles.Contains(path))
+            if (sourceFiles.Contains(path))
             {
-                CloseInTree(path);
+                ReopenInTree(path);
                 tree = objFormController._PstObj.PstTree;
             }
             else
@@ -383,7 +383,7 @@ namespace PSTRepairWizard
                     TopMostMessageBox.Show(path + " is not a PST file that can be read.", messageCaption);
                     return;
                 }
-                srcMboxFiles.Add(path);
+                sourceFiles.Add(path);
                 OnWindow(() => lstFiles.Items.Add(path));
             }
             ShowTree(tree);
@@ -469,15 +469,15 @@ namespace PSTRepairWizard
         /// <summary>
         /// Gives back the memory the finished sources held.
         /// </summary>
-        private void physicalMemory()
+        private void ReleaseMemory()
         {
             GC.Collect();
             GC.WaitForPendingFinalizers();
         }
 
-        private void changeMemoryTracker(int state)
+        private void changeArchiveState(int state)
         {
-            memoryTracker = state;
+            archiveState = state;
         }
 
         #endregion

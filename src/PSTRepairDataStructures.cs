@@ -282,7 +282,7 @@ namespace PSTRepairWizard
             tableHeaderType = array[0];
             tableEntryIdentifierSize = array[1];
             tableEntryValueSize = array[2];
-            tabelEntriesLevel = array[3];
+            tableEntriesLevel = array[3];
             tableEntriesReference = BitConverter.ToInt32(array, sizeof(int));
 
         }
@@ -290,7 +290,7 @@ namespace PSTRepairWizard
         public byte tableHeaderType;
         public byte tableEntryIdentifierSize;
         public byte tableEntryValueSize;
-        public byte tabelEntriesLevel;
+        public byte tableEntriesLevel;
         public int tableEntriesReference;
     }
 }

@@ -467,7 +467,7 @@ namespace PSTRepairWizard
             header = new _B5_TableHeader(GetHeapItem(blocks, hid));
             List<byte[]> records = new List<byte[]>();
             if (header.tableEntriesReference != 0)
-                ReadBTHLevel(blocks, (uint)header.tableEntriesReference, header.tabelEntriesLevel, header, records);
+                ReadBTHLevel(blocks, (uint)header.tableEntriesReference, header.tableEntriesLevel, header, records);
             return records;
         }
 

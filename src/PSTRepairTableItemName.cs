@@ -7,16 +7,16 @@ namespace PSTRepairWizard
     {
         static PSTRepairTableItemName()
         {
-            _tableItemTypeA = 30;
-            _tableItemTypeB = 258;
-            _tableItemTypeC = 31; 
+            _string8Type = 30;
+            _binaryType = 258;
+            _unicodeType = 31; 
         }
 
         #region METHODS
         /// <summary>
         /// Removes every occurrence of the marker and returns the rest unchanged.
         /// </summary>
-        private static string _AddMissingMessageFlag(string value1)
+        private static string _RemoveMissingMessageFlag(string value1)
         {
             value1 = value1.Replace(PSTRepairResources._MESSAGEFLAGMISSING, "");
             return value1;
@@ -38,14 +38,14 @@ namespace PSTRepairWizard
             {
                 return str;
             }
-            if (valueType == _tableItemTypeC)
+            if (valueType == _unicodeType)
             {
                 str = Encoding.Unicode.GetString(array);
             }
-            else if (valueType == _tableItemTypeB || valueType == _tableItemTypeA)
+            else if (valueType == _binaryType || valueType == _string8Type)
             {
                 string value1 = Encoding.ASCII.GetString(array);
-                str = PSTRepairTableItemName._AddMissingMessageFlag(value1);
+                str = PSTRepairTableItemName._RemoveMissingMessageFlag(value1);
             }
             else
             {
@@ -56,9 +56,9 @@ namespace PSTRepairWizard
         #endregion
 
         #region PROPERTIES/FIELDS
-        private static int _tableItemTypeA;
-        private static int _tableItemTypeB;
-        private static int _tableItemTypeC;
+        private static int _string8Type;
+        private static int _binaryType;
+        private static int _unicodeType;
         #endregion
     }
 }

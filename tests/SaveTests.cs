@@ -18,7 +18,7 @@ namespace PSTRepairWizard.Tests
                 TreeNode systems = TestSupport.FindNode(window, "unicode-enron-71-emails.pst", "Systems : 7 Items");
                 systems.Checked = false;
 
-                List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
+                List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "SaveAsPst"));
 
                 Assert.StartsWith(PSTRepairCommonFunctions.mboxFolderCreated, messages.First());
                 Dictionary<string, byte[]> entries = TestSupport.PstEntries(output);
@@ -38,7 +38,7 @@ namespace PSTRepairWizard.Tests
             {
                 TestSupport.SetDestination(window, folder, perSource: true, toFolder: true);
 
-                TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
+                TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "SaveAsPst"));
 
                 Dictionary<string, byte[]> calendar = TestSupport.PstEntries(Path.Combine(folder, "unicode-calendar-contacts.pst"));
                 Assert.Contains("Top of Personal Folders/Calendar/0001.msg", calendar.Keys);
@@ -127,7 +127,7 @@ namespace PSTRepairWizard.Tests
 
                 TestSupport.SetDestination(window, output);
                 TestSupport.SetField(window, "stopRequested", true);
-                List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "getParameters"));
+                List<string> messages = TestSupport.AnsweringMessageBoxes(() => TestSupport.Call(window, "SaveAsPst"));
 
                 Assert.StartsWith(PSTRepairCommonFunctions.MsgFolderCreated, messages.First());
                 Assert.DoesNotContain(TestSupport.PstEntries(output).Keys, k => k.EndsWith(".msg"));

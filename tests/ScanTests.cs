@@ -16,7 +16,7 @@ namespace PSTRepairWizard.Tests
 
         private static PSTRepairCustomTreeNode Scan(MainWindow window, string sample)
         {
-            TestSupport.Call(window, "srcMBoxFileIndex", TestSupport.Sample(sample));
+            TestSupport.Call(window, "LoadSourceFile", TestSupport.Sample(sample));
             return TestSupport.Field<PSTRepairFormController>(window, "objFormController")._PstObj.PstTree;
         }
 
@@ -45,7 +45,7 @@ namespace PSTRepairWizard.Tests
                 // Choosing a loaded file again brings back its own tree and file type.
                 Assert.Same(ansi, Scan(window, "ansi-one-email.pst"));
                 Assert.Equal(PSTRepairType.ThirtyTwo, PSTRepairReader.PstType);
-                Assert.Equal(3, TestSupport.Field<List<string>>(window, "srcMboxFiles").Count);
+                Assert.Equal(3, TestSupport.Field<List<string>>(window, "sourceFiles").Count);
 
                 // A file added after an earlier one was brought back leaves the other files' blocks whole.
                 Scan(window, "unicode-one-email.pst");

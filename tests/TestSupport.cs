@@ -70,7 +70,7 @@ namespace PSTRepairWizard.Tests
         {
             MainWindow window = new MainWindow();
             foreach (string sample in samples)
-                Call(window, "srcMBoxFileIndex", Sample(sample));
+                Call(window, "LoadSourceFile", Sample(sample));
             return window;
         }
 
@@ -86,7 +86,7 @@ namespace PSTRepairWizard.Tests
         /// </summary>
         public static TreeNode FindNode(MainWindow window, string sample, string text)
         {
-            Call(window, "srcMBoxFileIndex", Sample(sample));
+            Call(window, "LoadSourceFile", Sample(sample));
             TreeView tree = window.Controls.OfType<TreeView>().Single();
             return All(tree.Nodes.Cast<TreeNode>()).Single(n => n.Text == text);
         }

@@ -60,7 +60,7 @@ namespace FolderSelect
                 // The modern dialog is reached through internal Windows Forms members by
                 // reflection, so these member names must match the loaded System.Windows.Forms.
                 Reflector r = new Reflector("System.Windows.Forms");
-                UInt32 num = 0;
+                UInt32 cookie = 0;
                 Type typeIFileDialog = r.GetType("FileDialogNative.IFileDialog");
                 object dialog = r.Call(_ofd, "CreateVistaDialog");
                 r.Call(_ofd, "OnBeforeVistaDialog", dialog);
@@ -70,21 +70,21 @@ namespace FolderSelect
                 dwFlags |= (uint)r.GetEnum("FileDialogNative.FOS", "FOS_PICKFOLDERS");
                 r.CallAs(typeIFileDialog, dialog, "SetOptions", dwFlags);
                 object pfde = r.New("FileDialog.VistaDialogEvents", _ofd);
-                object[] parameters = new object[] { pfde, num };
+                object[] parameters = new object[] { pfde, cookie };
                 r.CallAs2(typeIFileDialog, dialog, "Advise", parameters);
                 // Advise returns its cookie through an out parameter, so it is read back from the
                 // argument array after the call.
-                num = (uint)parameters[1];
+                cookie = (uint)parameters[1];
                 try
                 {
-                    int num2 = (int)r.CallAs(typeIFileDialog, dialog, "Show", hWndOwner);
+                    int hresult = (int)r.CallAs(typeIFileDialog, dialog, "Show", hWndOwner);
                     // Show returns an HRESULT. Only 0 counts as success, and cancelling gives a
                     // non-zero value.
-                    result = 0 == num2;
+                    result = 0 == hresult;
                 }
                 finally
                 {
-                    r.CallAs(typeIFileDialog, dialog, "Unadvise", num);
+                    r.CallAs(typeIFileDialog, dialog, "Unadvise", cookie);
                     // pfde stays reachable until after Unadvise, so the event sink is not
                     // collected while the native dialog still refers to it.
                     GC.KeepAlive(pfde);

@@ -28,7 +28,7 @@ namespace PSTRepairWizard.RTFConversion
                     if (string.IsNullOrEmpty(stylePortion._styleString) == true)
                     {
                         Int32 index = findCorrectFContent[0];
-                        htmlBody = _ConverToBodyHTML(_CopyArraySection(index));
+                        htmlBody = _ConvertToBodyHTML(_CopyArraySection(index));
                         htmlBody = _RemoveLink(htmlBody);
 
                     }
@@ -39,8 +39,8 @@ namespace PSTRepairWizard.RTFConversion
                         // The +1 starts the right side after the last style character.
                         rhs = _CopyArraySection(stylePortion._styleEnd + 1);
 
-                        string htmBodyTag = _ConverToBodyHTML(lhs);
-                        string bodyHTMLTag = _ConverToBodyHTML(rhs);
+                        string htmBodyTag = _ConvertToBodyHTML(lhs);
+                        string bodyHTMLTag = _ConvertToBodyHTML(rhs);
                         htmlBody = htmBodyTag + stylePortion._styleString + bodyHTMLTag;
                         htmlBody = _RemoveLink(htmlBody);
                     }
@@ -58,8 +58,8 @@ namespace PSTRepairWizard.RTFConversion
                             char[] rhs1 = new char[0];
                             rhs1 = _CopyArraySection(0);
 
-                            htmlBody = _ConverToBodyHTML(lhs);
-                            htmlBody = _ConverToBodyHTML(lhs);
+                            htmlBody = _ConvertToBodyHTML(lhs);
+                            htmlBody = _ConvertToBodyHTML(lhs);
                             htmlBody = _RemoveLink(htmlBody);
                         }
 
@@ -74,8 +74,8 @@ namespace PSTRepairWizard.RTFConversion
                             lhs = _CopyArraySection(index, stylePortion._styleStart);
                             rhs = _CopyArraySection(stylePortion._styleEnd + 1);
 
-                            string htmBodyTag = _ConverToBodyHTML(lhs);
-                            string bodyHTMLTag = _ConverToBodyHTML(rhs);
+                            string htmBodyTag = _ConvertToBodyHTML(lhs);
+                            string bodyHTMLTag = _ConvertToBodyHTML(rhs);
                             htmlBody = htmBodyTag + stylePortion._styleString + bodyHTMLTag;
                             htmlBody = _RemoveLink(htmlBody);
                         }
@@ -129,7 +129,7 @@ namespace PSTRepairWizard.RTFConversion
         /// HTMLManipulator blanks the array it receives, so callers pass fresh copies and localByte
         /// is never altered.
         /// </summary>
-        private string _ConverToBodyHTML(char[] rtf)
+        private string _ConvertToBodyHTML(char[] rtf)
         {
             HTMLManipulator manipulator = new HTMLManipulator(rtf);
             return _RemoveUnwantedString(manipulator._ReturnHTML());

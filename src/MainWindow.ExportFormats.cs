@@ -27,7 +27,7 @@ namespace PSTRepairWizard
                         // Indexing runs before the flag is checked, so the check sees any change
                         // made while this source was indexed. Once the flag is true, this source
                         // and all later ones are skipped.
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                         {
                             break;
@@ -37,10 +37,10 @@ namespace PSTRepairWizard
                         // If the path has no backslash, PSTFileName stays empty. The per-source
                         // folder then becomes the output root plus a trailing "\", so the output
                         // lands in the root itself.
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -56,12 +56,12 @@ namespace PSTRepairWizard
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
                             // CreateDirectory does nothing if the folder already exists, so
                             // rerunning into the same output root reuses the folders.
-                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                            Directory.CreateDirectory(destdirectory);
                         }
                         // The first argument picks the kind of export. This method passes 2, and
                         // the sibling methods pass 1, 5, 6, 7, 8, 4, 9 and 3. The source path is
                         // passed twice, in the sixth and last positions.
-                        ReadFolderStructureAdvance(2, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(2, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -120,17 +120,17 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         // A set flag after indexing ends the loop here as well, so later sources
                         // are not converted.
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -141,9 +141,9 @@ namespace PSTRepairWizard
                         else
                         {
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                            Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(1, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(1, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -165,12 +165,12 @@ namespace PSTRepairWizard
 
                 string openfolder = txtDestination.Text;
                 ReleaseMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
 
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 // The folder is opened only after both message boxes have been dismissed.
                 if (Directory.Exists(openfolder) == true)
@@ -189,17 +189,17 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                         {
                             break;
                         }
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -208,9 +208,9 @@ namespace PSTRepairWizard
                         else
                         {
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                            Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(5, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(5, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -231,7 +231,7 @@ namespace PSTRepairWizard
 
                 string openfolder = txtDestination.Text;
                 ReleaseMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
@@ -258,17 +258,17 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                         {
                             break;
                         }
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -277,9 +277,9 @@ namespace PSTRepairWizard
                         else
                         {
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                            Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(6, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(6, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -305,7 +305,7 @@ namespace PSTRepairWizard
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 if (Directory.Exists(openfolder) == true)
                 {
@@ -326,15 +326,15 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -343,9 +343,9 @@ namespace PSTRepairWizard
                         else
                         {
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                            Directory.CreateDirectory(destdirectory);
                         }
-                        ReadFolderStructureAdvance(7, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(7, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -366,16 +366,16 @@ namespace PSTRepairWizard
 
                 string openfolder = txtDestination.Text;
                 ReleaseMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
               
                 if (Directory.Exists(openfolder) == true)
                 {
-                    System.Diagnostics.Process excel = System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
                 }
             }
             catch { }
@@ -392,15 +392,15 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -409,10 +409,10 @@ namespace PSTRepairWizard
                         else
                         {
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                            Directory.CreateDirectory(destdirectory);
                         }
 
-                        ReadFolderStructureAdvance(8, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(8, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -433,11 +433,11 @@ namespace PSTRepairWizard
 
                 string openfolder = txtDestination.Text;
                 ReleaseMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 if (Directory.Exists(openfolder) == true)
                     System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
@@ -456,15 +456,15 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
 
                         string destdirectory = string.Empty;
@@ -473,10 +473,10 @@ namespace PSTRepairWizard
                         else
                         {
                             destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                            DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                            Directory.CreateDirectory(destdirectory);
                         }
 
-                        ReadFolderStructureAdvance(4, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(4, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -497,11 +497,11 @@ namespace PSTRepairWizard
 
                 string openfolder = txtDestination.Text;
                 ReleaseMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
 
                 if (Directory.Exists(openfolder) == true)
@@ -526,15 +526,15 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                         }
                         string destdirectory = string.Empty;
 
@@ -542,9 +542,9 @@ namespace PSTRepairWizard
                         // a per-source folder. Each archive has to be built from, and then remove,
                         // a folder that holds only that source's output.
                         destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                        DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        Directory.CreateDirectory(destdirectory);
 
-                        ReadFolderStructureAdvance(9, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(9, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
 
                         // The inner try keeps an archiving failure from reaching the per-source
                         // catch. Either way, the loop moves on to the next source.
@@ -612,11 +612,11 @@ namespace PSTRepairWizard
 
                 string openfolder = txtDestination.Text;
                 ReleaseMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
-                    var strResult = TopMostMessageBox.Show(strMessage1, messageCaption);
+                    TopMostMessageBox.Show(strMessage1, messageCaption);
                 }
                 if (Directory.Exists(openfolder) == true)
                     System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
@@ -637,15 +637,15 @@ namespace PSTRepairWizard
                 {
                     try
                     {
-                        LoadSourceFile(sourceFiles[i].ToString());
+                        LoadSourceFile(sourceFiles[i]);
                         if (stopRequested == true)
                             break;
 
                         string PSTFileName = string.Empty;
-                        int indexOfSlash = sourceFiles[i].ToString().LastIndexOf('\\');
+                        int indexOfSlash = sourceFiles[i].LastIndexOf('\\');
                         if (indexOfSlash != -1)
                         {
-                            PSTFileName = sourceFiles[i].ToString().Substring(indexOfSlash + 1);
+                            PSTFileName = sourceFiles[i].Substring(indexOfSlash + 1);
                             // emailSourceFileName is updated only when the path
                             // contains a backslash. Otherwise it keeps the value from the previous
                             // source or earlier code.
@@ -656,9 +656,9 @@ namespace PSTRepairWizard
                         // This export also always gets a per-source folder, whatever the checkbox
                         // says.
                         destdirectory = txtDestination.Text + @"\" + PSTFileName;
-                        DirectoryInfo di = Directory.CreateDirectory(destdirectory);
+                        Directory.CreateDirectory(destdirectory);
 
-                        ReadFolderStructureAdvance(3, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i].ToString(), "", null, sourceFiles[i].ToString());
+                        ReadFolderStructureAdvance(3, objFormController._PstObj.PstTree, null, null, destdirectory, sourceFiles[i], "", null, sourceFiles[i]);
                     }
                     catch (Exception ex)
                     {
@@ -679,7 +679,7 @@ namespace PSTRepairWizard
 
                 string openfolder = txtDestination.Text;
                 ReleaseMemory();
-                var strResult1 = TopMostMessageBox.Show(strMessage1, messageCaption);
+                TopMostMessageBox.Show(strMessage1, messageCaption);
                 if (itemsFailed == true)
                 {
                     strMessage1 = Resources.FinalMiniDump;
@@ -688,7 +688,7 @@ namespace PSTRepairWizard
 
                 if (Directory.Exists(openfolder) == true)
                 {
-                    System.Diagnostics.Process excel = System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
+                    System.Diagnostics.Process.Start(Resources.WINEXPLORER, openfolder);
                 }
             }
             catch 

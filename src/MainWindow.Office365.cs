@@ -125,7 +125,7 @@ namespace PSTRepairWizard
                 {
                     if (FileLocation == objFormController._FilesList[i].location)
                     {
-                        PSTRepairCustomTreeNode _FileNode1 = objFormController._GetPSTItemsFromFile(i.ToString());
+                        objFormController._GetPSTItemsFromFile(i.ToString());
                     }
                 }
             }
@@ -169,7 +169,7 @@ namespace PSTRepairWizard
                     Client = ExchangeWebService.EWSClient.GetEWSClient(_authority, credentials);
                 }
                 else
-                    Client = ExchangeWebService.EWSClient.GetEWSClient(_authority, (txtEmail.Text), (txtPassword.Text));
+                    Client = ExchangeWebService.EWSClient.GetEWSClient(_authority, txtEmail.Text, txtPassword.Text);
                 // The folder paths built below use "/" between levels, so the client must treat
                 // the slash as the separator.
                 Client.UseSlashAsFolderSeparator = true;
@@ -212,7 +212,7 @@ namespace PSTRepairWizard
                     Client = ExchangeWebService.EWSClient.GetEWSClient(_authority, credentials);
                 }
                 else
-                    Client = ExchangeWebService.EWSClient.GetEWSClient(_authority, (txtEmail.Text), (txtPassword.Text));
+                    Client = ExchangeWebService.EWSClient.GetEWSClient(_authority, txtEmail.Text, txtPassword.Text);
                 Client.UseSlashAsFolderSeparator = true;
 
                 _MailboxInfo = Client.GetMailboxInfo(txtEmail.Text);

@@ -33,10 +33,10 @@ namespace PSTRepairWizard
 					pstFilePath=txtDestination.Text;
 					string filepath=string.Empty;
 					if(chkDestinationFolder.Checked){
-						int ind=sourceFiles[0].ToString().LastIndexOf('\\');
+						int ind=sourceFiles[0].LastIndexOf('\\');
 						if(ind != -1)
 						{
-							filepath=sourceFiles[0].ToString().Substring(ind+1);
+							filepath=sourceFiles[0].Substring(ind+1);
 							// Strips the last four characters, taken as the extension, from the
 							// source file name. A name shorter than four characters throws, and
 							// the outer catch then ends the whole run.
@@ -44,7 +44,7 @@ namespace PSTRepairWizard
 						}
 						if(!System.IO.Directory.Exists(txtDestination.Text.Trim()))
 						{
-							DirectoryInfo info=Directory.CreateDirectory(txtDestination.Text.Trim());
+							Directory.CreateDirectory(txtDestination.Text.Trim());
 						}
 						// currentPstFilePath (the file whose size is checked) and
 						// pstDisplayName (the display-name base) must be set
@@ -71,8 +71,8 @@ namespace PSTRepairWizard
 				{
 					try
 						{	
-							LogWrite(sourceFiles[i].ToString());
-							LoadSourceFile(sourceFiles[i].ToString());
+							LogWrite(sourceFiles[i]);
+							LoadSourceFile(sourceFiles[i]);
 
 								// The flag is checked before each source. Once it is set, the
 								// remaining sources are not started.
@@ -82,10 +82,10 @@ namespace PSTRepairWizard
 								}
 								string filepath=string.Empty;
 								
-								int ind=sourceFiles[i].ToString().LastIndexOf('\\');
+								int ind=sourceFiles[i].LastIndexOf('\\');
 								if(ind !=-1)
 								{
-									filepath=sourceFiles[i].ToString().Substring(ind+1);
+									filepath=sourceFiles[i].Substring(ind+1);
 									filepath=filepath.Substring(0,filepath.Length-4);
 								}
 								FolderInfo folderInfo_write=null;
@@ -100,7 +100,7 @@ namespace PSTRepairWizard
 									{
 										if(!System.IO.Directory.Exists(txtDestination.Text.Trim()))
 										{
-											DirectoryInfo info=Directory.CreateDirectory(txtDestination.Text.Trim());
+											Directory.CreateDirectory(txtDestination.Text.Trim());
 									    }
 										psrFilePath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 										//To avoid the file overwrite
@@ -170,9 +170,9 @@ namespace PSTRepairWizard
                        // CheckPstSize reads the current source path from this field to name the
                        // top-level folder in a split file, so it must be set before reading
                        // starts.
-                       currentSourcePath=sourceFiles[i].ToString();
+                       currentSourcePath=sourceFiles[i];
 
-                       ReadFolderStructureAdvance(0,objFormController._PstObj.PstTree,null,folderInfo_write,"",sourceFiles[i].ToString(),"",null,sourceFiles[i].ToString());
+                       ReadFolderStructureAdvance(0,objFormController._PstObj.PstTree,null,folderInfo_write,"",sourceFiles[i],"",null,sourceFiles[i]);
 						}	
 						catch(Exception ex)
 						{
@@ -216,7 +216,7 @@ namespace PSTRepairWizard
 				{
 				if(index!=-1)
 				{
-					destinationDirectory=txtDestination.Text.Substring(0);
+					destinationDirectory=txtDestination.Text;
 					// Keeps everything up to and including the last backslash, so Explorer opens
 					// the folder that contains the output file.
 					destinationDirectory=destinationDirectory.Remove(index+1);
@@ -224,7 +224,7 @@ namespace PSTRepairWizard
 				}
 				// Progress UI is unloaded before the modal message boxes appear.
 				UnLoadProcess();
-				DialogResult rslt = TopMostMessageBox.Show(msg, messageCaption);
+				TopMostMessageBox.Show(msg, messageCaption);
 				if (itemsFailed){
 					msg=PSTRepairCommonFunctions.MsgRepairCompleteOpennedFolder;
 					TopMostMessageBox.Show(msg, messageCaption);
@@ -257,22 +257,22 @@ namespace PSTRepairWizard
 			    // Size limit chosen by splitSizeIndex: 0 gives 2 GiB
 			    // (2147483648 = 2^31 bytes), 1 gives 5 GiB, 2 gives 10 GiB and 3 gives 20 GiB. Any
 			    // other value keeps the 2 GiB default set here.
-			    long filesizeCheck=(long)2147483648;
+			    long filesizeCheck=2147483648;
 				if(splitSizeIndex==0)
 				{
-					filesizeCheck=(long)2147483648;
+					filesizeCheck=2147483648;
 				}
 				else if (splitSizeIndex==1)
 				{
-					filesizeCheck=(long)5368709120;
+					filesizeCheck=5368709120;
 				}
 				else if(splitSizeIndex==2)
 				{
-					filesizeCheck=(long)10737418240;
+					filesizeCheck=10737418240;
 				}
 				else if(splitSizeIndex==3)
 				{
-					filesizeCheck=(long)21474836480;
+					filesizeCheck=21474836480;
 				}
 				// The check is strictly greater-than, so a file exactly at the limit keeps
 				// receiving items. Only the item after the limit is crossed goes to a new file.
@@ -483,7 +483,7 @@ namespace PSTRepairWizard
 				
 				try
 				{
-				MapiMessage msgMapi=MapiMessage.FromMailMessage((Aspose.Email.MailMessage)mailMsg, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+				MapiMessage msgMapi=MapiMessage.FromMailMessage(mailMsg, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                 // Every converted message is saved as already read.
                 msgMapi.SetMessageFlags ( MapiMessageFlags.MsgFlagRead  ) ;
 				msgMapi.Save(destPSTPath);

@@ -7,9 +7,9 @@ namespace PSTRepairWizard
     {
         static PSTRepairTableItemName()
         {
-            _string8Type = 30;
-            _binaryType = 258;
-            _unicodeType = 31; 
+            _string8Type = PSTRepairReader.PT_STRING8;
+            _binaryType = PSTRepairReader.PT_BINARY;
+            _unicodeType = PSTRepairReader.PT_UNICODE;
         }
 
         #region METHODS

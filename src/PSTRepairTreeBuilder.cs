@@ -62,8 +62,7 @@ namespace PSTRepairWizard
                             //Display Status
                             try
                             {
-                                var status = "Added : " + nn.Text.ToString() + "\r\n";
-                                MainWindow._MainWindowForm.DisplayStatus(status);
+                                MainWindow._MainWindowForm.DisplayStatus("Added : " + nn.Text + "\r\n");
                                 // The first match wins, so a name containing "contacts" gets the
                                 // contact icon even when the item type is Email. Name tests come
                                 // before the Task and Email type checks. Any exception in the
@@ -103,7 +102,7 @@ namespace PSTRepairWizard
                                 // reads "Folder 1 : 12 Items". The index only advances for folders
                                 // that are shown.
                                 nn.Text = "Folder " + folderIndex++ + " : " + s.MessageCount + " Items";
-                                int k = ParentNode.Nodes.Add(nn);
+                                ParentNode.Nodes.Add(nn);
                                 // emailsCount is a running total across every pass and every
                                 // recovered group in this instance. Nothing in this class resets
                                 // it.
@@ -136,8 +135,7 @@ namespace PSTRepairWizard
                             //Display Status
                             try
                             {
-                                var status = "Added : " + nn.Text.ToString() + "\r\n";
-                                MainWindow._MainWindowForm.DisplayStatus(status);
+                                MainWindow._MainWindowForm.DisplayStatus("Added : " + nn.Text + "\r\n");
                                 // The same first-match icon rules as the 32-bit pass. Name matches
                                 // take priority over the Email type, and failures leave the
                                 // default image.
@@ -171,7 +169,7 @@ namespace PSTRepairWizard
                             if (s.MessageCount > 0)
                             {
                                 nn.Text = "Folder " + folderIndex++ + " : " + s.MessageCount + " Items";
-                                int k = ParentNode.Nodes.Add(nn);
+                                ParentNode.Nodes.Add(nn);
                                 emailsCount = emailsCount + s.MessageCount;
                             }
                         }
@@ -193,8 +191,7 @@ namespace PSTRepairWizard
                 {
                     PSTRepairTreeItem tr = items[counter];
                     string tr_name = tr.GetFolderItemName(ref PstObj);
-                    var status = "Added : " + tr_name + "\r\n";
-                    MainWindow._MainWindowForm.DisplayStatus(status);
+                    MainWindow._MainWindowForm.DisplayStatus("Added : " + tr_name + "\r\n");
 
                     PSTRepairMessageItems msgs = new PSTRepairMessageItems(ref PstObj, tr);
                     if ((PstObj._32Bit_DescriptorItems != null) || (PstObj._64Bit_DescriptorItems != null))
@@ -293,7 +290,7 @@ namespace PSTRepairWizard
                     if ((tr.MessageCount > 0 || chi.Count > 0) && nn.Text != "")
                     {
                         treeItemsIdentifiers.Add(tr.Identifier);
-                        int k = ParentNode.Nodes.Add(nn);
+                        ParentNode.Nodes.Add(nn);
                     }
                 }
             }
@@ -308,8 +305,7 @@ namespace PSTRepairWizard
                 {
                     PSTRepairTreeItem tr = items[counter];
                     string tr_name = tr.GetFolderItemName(ref PstObj);
-                    var status = "Added : " + tr_name + "\r\n";
-                    MainWindow._MainWindowForm.DisplayStatus(status);
+                    MainWindow._MainWindowForm.DisplayStatus("Added : " + tr_name + "\r\n");
                     PSTRepairItemType nt = PSTRepairItemType.None;
                     PSTRepairMessageItems msgs = new PSTRepairMessageItems(ref PstObj, tr);
                     if ((PstObj._32Bit_DescriptorItems != null) || (PstObj._64Bit_DescriptorItems != null))
@@ -395,15 +391,14 @@ namespace PSTRepairWizard
                     // Unlike the 32-bit walk, every child folder here is added and recorded,
                     // whatever its item count.
                     treeItemsIdentifiers.Add(tr.Identifier);
-                    int k = ParentNode.Nodes.Add(nn);
+                    ParentNode.Nodes.Add(nn);
                 }
             }
         }
 
         public PSTRepairCustomTreeNode BuildTree()
         {
-            var status = "Started Building Email Tree" + "\r\n";
-            MainWindow._MainWindowForm.DisplayStatus(status);
+            MainWindow._MainWindowForm.DisplayStatus("Started Building Email Tree\r\n");
 
             //Display Root Nodes
             if (PstObj._64Bit_DescriptorItems != null || PstObj._32Bit_DescriptorItems != null)
@@ -489,7 +484,7 @@ namespace PSTRepairWizard
 
                     // The returned type is not used. The call matters because it sets
                     // emailFolder.MessageCount, which the test below reads.
-                    PSTRepairItemType TreeNodetype = GetPSTMainObjectType(emailFolder);
+                    GetPSTMainObjectType(emailFolder);
                     //Add Messages Count For Child Nodes
                     if (emailFolder.MessageCount > 0)
                     {
@@ -498,7 +493,7 @@ namespace PSTRepairWizard
                         // Each recovered group is added only when it ends up with at least one
                         // item. A group whose identifiers are all already in the tree is therefore
                         // not shown.
-                        int k = rootNode.Nodes.Add(emailItems);
+                        rootNode.Nodes.Add(emailItems);
                         emailsCount = emailsCount + emailFolder.MessageCount;
                     }
                 }
@@ -513,7 +508,7 @@ namespace PSTRepairWizard
 
                     // Called only so that appointmentsFolder.MessageCount is filled before the
                     // count test.
-                    PSTRepairItemType TreeNodetype = GetPSTMainObjectType(appointmentsFolder);
+                    GetPSTMainObjectType(appointmentsFolder);
                     //Add Messages Count For Child Nodes
                     if (appointmentsFolder.MessageCount > 0)
                     {
@@ -534,7 +529,7 @@ namespace PSTRepairWizard
 
                     // Called only so that contactsFolder.MessageCount is filled before the count
                     // test.
-                    PSTRepairItemType TreeNodetype = GetPSTMainObjectType(contactsFolder);
+                    GetPSTMainObjectType(contactsFolder);
                     //Add Messages Count For Child Nodes
                     if (contactsFolder.MessageCount > 0)
                     {
@@ -554,13 +549,13 @@ namespace PSTRepairWizard
 
                     // Called only so that tasksFolder.MessageCount is filled before the count
                     // test.
-                    PSTRepairItemType TreeNodetype = GetPSTMainObjectType(tasksFolder);
+                    GetPSTMainObjectType(tasksFolder);
                     //Add Messages Count For Child Nodes
                     if (tasksFolder.MessageCount > 0)
                     {
                         tasksItems.Text = "Recovered Task Items" + " : " + tasksFolder.MessageCount + " Items";
                         tasksItems.ImageIndex = 18;
-                        int nj = rootNode.Nodes.Add(tasksItems);
+                        rootNode.Nodes.Add(tasksItems);
                         emailsCount = emailsCount + tasksFolder.MessageCount;
                     }
                 }
@@ -642,13 +637,13 @@ namespace PSTRepairWizard
                 List<int> itemsKeys = new List<int>(PstObj._32Bit_DescriptorItems.Keys);
                 for (int counter = 0; counter < itemsKeys.Count; counter++)
                 {
-                    SortedDictionary<int, _32Bit_DescriptorItem> tm = new SortedDictionary<int, _32Bit_DescriptorItem>();
+                    SortedDictionary<int, _32Bit_DescriptorItem> tm;
                     if (PstObj._32Bit_DescriptorItems.TryGetValue(itemsKeys[counter], out tm))
                     {
                         List<int> items = new List<int>(tm.Keys);
                         for (int counter1 = 0; counter1 < items.Count; counter1++)
                         {
-                            _32Bit_DescriptorItem it = new _32Bit_DescriptorItem();
+                            _32Bit_DescriptorItem it;
                             if (tm.TryGetValue(items[counter1], out it))
                             {
                                 // The range test here is on the item's own identifier, not on the
@@ -669,13 +664,13 @@ namespace PSTRepairWizard
                 List<long> itemsKeys = new List<long>(PstObj._64Bit_DescriptorItems.Keys);
                 for (int counter = 0; counter < itemsKeys.Count; counter++)
                 {
-                    SortedDictionary<long, _64Bit_DescriptorItem> tm = new SortedDictionary<long, _64Bit_DescriptorItem>();
+                    SortedDictionary<long, _64Bit_DescriptorItem> tm;
                     if (PstObj._64Bit_DescriptorItems.TryGetValue(itemsKeys[counter], out tm))
                     {
                         List<long> items = new List<long>(tm.Keys);
                         for (int counter1 = 0; counter1 < items.Count; counter1++)
                         {
-                            _64Bit_DescriptorItem it = new _64Bit_DescriptorItem();
+                            _64Bit_DescriptorItem it;
                             if (tm.TryGetValue(items[counter1], out it))
                             {
                                 // The range test is on it.identifier with the same exclusive

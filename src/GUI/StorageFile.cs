@@ -130,7 +130,7 @@ namespace PSTRepairWizard.GUI
             {
                 int tempPointer;
                 long tokenVal;
-                Entry tempEntry = new Entry();
+                Entry tempEntry;
 
                 // An unknown index leaves both positions at 0, so the buffer is empty and parsing
                 // stops in the catch.
@@ -140,7 +140,7 @@ namespace PSTRepairWizard.GUI
 
                 byte[] tempArr1 = new byte[tempEntry.fileEndPosition - tempEntry.fileStartPosition];
 
-                int count = VRAMStream.Read(tempArr1, 0, tempArr1.Length);
+                VRAMStream.Read(tempArr1, 0, tempArr1.Length);
 
                 // The old dictionaries are replaced before parsing. If parsing fails partway,
                 // pstObj keeps whatever was read so far.

@@ -21,8 +21,7 @@ namespace PSTRepairWizard.RTFConversion
         /// </summary>
         private string GetText()
         {
-            string text = "";
-            text = new string(localRTF);
+            string text = new string(localRTF);
             text = text.Replace("~~~~~~~~", "");
             return text.Replace("~", "");
         }
@@ -49,7 +48,7 @@ namespace PSTRepairWizard.RTFConversion
 
                 while (countDoubleQuotes < 2 && currentIndex < localRTF.Length)
                 {
-                    if (localRTF[currentIndex] == (char)34)
+                    if (localRTF[currentIndex] == '"')
                     {
                         countDoubleQuotes++;
                     }
@@ -60,12 +59,12 @@ namespace PSTRepairWizard.RTFConversion
         }
 
         /// <summary>
-        /// Braces and backslash (92) are treated as RTF syntax. Everything else passes through as
+        /// Braces and backslash are treated as RTF syntax. Everything else passes through as
         /// content.
         /// </summary>
         private bool IsHTMLChar()
         {
-            return localRTF[currentIndex] != '{' && localRTF[currentIndex] != '}' && localRTF[currentIndex] != (char)92 ? true : false;
+            return localRTF[currentIndex] != '{' && localRTF[currentIndex] != '}' && localRTF[currentIndex] != '\\';
         }
 
         /// <summary>
@@ -86,7 +85,7 @@ namespace PSTRepairWizard.RTFConversion
                 }
                 else
                 {
-                    bool escaped = localRTF[currentIndex] == (char)92;
+                    bool escaped = localRTF[currentIndex] == '\\';
                     localRTF[currentIndex] = '~';
                     if (escaped)
                         currentIndex++;

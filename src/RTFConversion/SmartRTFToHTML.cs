@@ -55,8 +55,6 @@ namespace PSTRepairWizard.RTFConversion
                         if (findCorrectFContent.Count > 0)
                         {
                             lhs = _CopyArraySection(findCorrectFContent[0]);
-                            char[] rhs1 = new char[0];
-                            rhs1 = _CopyArraySection(0);
 
                             htmlBody = _ConvertToBodyHTML(lhs);
                             htmlBody = _ConvertToBodyHTML(lhs);

@@ -81,7 +81,7 @@ namespace PSTRepairWizard
                 {
                     strMessage = Resources.MergeMBOXProceCompl;
                 }
-                // The message shows the trimmed output path, while the folder opened at 74 uses
+                // The message shows the trimmed output path, while the folder opened below uses
                 // the text untrimmed.
                 strMessage += Resources.msgSavedInMerge + txtDestination.Text.Trim();
 
@@ -550,7 +550,7 @@ namespace PSTRepairWizard
                         // catch. Either way, the loop moves on to the next source.
                         try
                         {
-                            // Called before the archive is built and again at 491 only once the
+                            // Called before the archive is built and again below only once the
                             // archive has been written, so the tracker moves to its second state
                             // only for a source whose archive exists.
                             changeArchiveState(-1);
@@ -576,7 +576,7 @@ namespace PSTRepairWizard
                                         PSTFileName = PSTFileName.Remove(indexOfDot, PSTFileName.Length - indexOfDot);
                                     // The archive goes into the root output folder, not into
                                     // destdirectory. That keeps it out of the folder being packed
-                                    // and out of the folder deleted at 492.
+                                    // and out of the folder deleted below.
                                     string tarFilePath = txtDestination.Text + @"\" + PSTFileName + "_CONVERTED.tar.gz";
                                     success = tar.WriteTarGz(tarFilePath);
                                     if (success == true)

@@ -238,16 +238,16 @@ namespace PSTRepairWizard
                         // Stored paths use backslashes and the client expects slashes. For
                         // example, "Inbox\Sub" becomes "Inbox/Sub" and is created under
                         // sourceFileName.
-                        string changdParentPath = parentFolderName.Replace(@"\", "/");
-                        string FinalParentPath = sourceFileName + @"/" + changdParentPath;
+                        string changedParentPath = parentFolderName.Replace(@"\", "/");
+                        string FinalParentPath = sourceFileName + @"/" + changedParentPath;
                         // The IPF.Appointment folder class makes this a calendar folder, so
                         // appointments can be stored in it.
                         _CurrentFolderInfo = Client.CreateFolder(_MailboxInfo.RootUri, FinalParentPath, null, "IPF.Appointment");
                     }
                     else
                     {
-                        string changdParentPath = parentFolderName.Replace(@"\", "/");
-                        string FinalParentPath = sourceFileName + @"/" + changdParentPath;
+                        string changedParentPath = parentFolderName.Replace(@"\", "/");
+                        string FinalParentPath = sourceFileName + @"/" + changedParentPath;
                         // With no folder class given, this creates an ordinary mail folder.
                         _CurrentFolderInfo = Client.CreateFolder(_MailboxInfo.RootUri, FinalParentPath);
                     }

@@ -95,16 +95,16 @@ namespace PSTRepairWizard
 									// one is created for this source.
 									if(pstStorage !=null)
 									pstStorage.Dispose();
-									string psrFilePath=string.Empty;
+									string sourcePstPath=string.Empty;
 									if(chkDestinationFolder.Checked)
 									{
 										if(!System.IO.Directory.Exists(txtDestination.Text.Trim()))
 										{
 											Directory.CreateDirectory(txtDestination.Text.Trim());
 									    }
-										psrFilePath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
+										sourcePstPath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 										//To avoid the file overwrite
-										if (System.IO.File.Exists(psrFilePath))
+										if (System.IO.File.Exists(sourcePstPath))
 						    			{
 											int fileCount = 1;
 											// Tries suffixes 1 to 99 until a free name is found.
@@ -112,43 +112,43 @@ namespace PSTRepairWizard
 											// 99.
 											while (fileCount < 100)
 											{
-												psrFilePath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.UNDERSCORE+fileCount.ToString()+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-								        		if (!System.IO.File.Exists(psrFilePath))
+												sourcePstPath=txtDestination.Text.Trim()+PSTRepairCommonFunctions.FOLDER_SEPERATOR+filepath+PSTRepairCommonFunctions.UNDERSCORE+fileCount.ToString()+PSTRepairCommonFunctions.FOLDER_EXTENSION;
+								        		if (!System.IO.File.Exists(sourcePstPath))
 								            		break;
 											    fileCount++;
 											}
 						    			}
 										string filename=filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-										pstFilePath=psrFilePath;
+										pstFilePath=sourcePstPath;
 										currentPstFilePath=pstFilePath;
 										pstDisplayName=filename;		    
-										pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrFilePath.Trim(),FileFormatVersion.Unicode);	
+										pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(sourcePstPath.Trim(),FileFormatVersion.Unicode);	
 									    pstStorage.Store.ChangeDisplayName(filename);
 									}
 									else
 									{
-										string psrPath=txtDestination.Text.Substring(0,txtDestination.Text.Length-4);
-										psrPath=psrPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
+										string numberedPstPath=txtDestination.Text.Substring(0,txtDestination.Text.Length-4);
+										numberedPstPath=numberedPstPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
 										//To avoid the file overwrite
 										int fileCount = 0;
 										string sourceName=filepath;
 										while (fileCount < 100)
 										{
-											psrPath=txtDestination.Text.Substring(0,txtDestination.Text.Length-4);
+											numberedPstPath=txtDestination.Text.Substring(0,txtDestination.Text.Length-4);
 											// Each attempt puts its own counter after the source
 											// name: "a_0", then "a_1", and so on. The name found is
 											// later used for the display name.
 											filepath=sourceName+PSTRepairCommonFunctions.UNDERSCORE + fileCount.ToString();
-											psrPath=psrPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
-							        		if (!System.IO.File.Exists(psrPath))
+											numberedPstPath=numberedPstPath+PSTRepairCommonFunctions.UNDERSCORE+filepath+PSTRepairCommonFunctions.FOLDER_EXTENSION;
+							        		if (!System.IO.File.Exists(numberedPstPath))
 							            		break;
 										    fileCount++;
 										}
 										string filename=dlgSavePst.FileName+PSTRepairCommonFunctions.UNDERSCORE+filepath;
-										pstFilePath=psrPath;
+										pstFilePath=numberedPstPath;
 										currentPstFilePath=pstFilePath;
 										pstDisplayName=filename;		    
-										pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(psrPath.Trim(),FileFormatVersion.Unicode);	
+										pstStorage=Aspose.Email.Storage.Pst.PersonalStorage.Create(numberedPstPath.Trim(),FileFormatVersion.Unicode);	
 									    pstStorage.Store.ChangeDisplayName(filename);
 									}
 									folderInfo_write=pstStorage.RootFolder;

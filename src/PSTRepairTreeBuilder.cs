@@ -564,22 +564,22 @@ namespace PSTRepairWizard
             // The tree is fully expanded, and then every node is checked so that all folders are
             // selected by default.
             rootNode.ExpandAll();
-            ExpandNode(rootNode);
+            CheckAllNodes(rootNode);
             return rootNode;
         }
 
         /// <summary>
-        /// Despite its name, this only checks the node and all of its descendants, recursing once
+        /// Checks the node and all of its descendants, recursing once
         /// per tree level. Children are set twice, once in the loop and again at the start of their
         /// own call.
         /// </summary>
-        private void ExpandNode(PSTRepairCustomTreeNode ParentNode)
+        private void CheckAllNodes(PSTRepairCustomTreeNode ParentNode)
         {
             ParentNode.Checked = true;
             foreach (PSTRepairCustomTreeNode tn in ParentNode.Nodes)
             {
                 tn.Checked = true;
-                ExpandNode(tn);
+                CheckAllNodes(tn);
             }
         }
 

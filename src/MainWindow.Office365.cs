@@ -110,7 +110,7 @@ namespace PSTRepairWizard
 
         #region Reopens the File in Tree
         /// <summary>
-        /// Makes the loaded file the current one again, its blocks read back
+        /// Makes the loaded file the current one again, its blocks read back.
         /// </summary>
         private void ReopenInTree(string FileLocation)
         {
@@ -216,7 +216,6 @@ namespace PSTRepairWizard
                 Client.UseSlashAsFolderSeparator = true;
 
                 _MailboxInfo = Client.GetMailboxInfo(txtEmail.Text);
-                ExchangeFolderInfo createdFolderInfo = new ExchangeFolderInfo();
                 try
                 {
                     string parentFolderName = string.Empty;
